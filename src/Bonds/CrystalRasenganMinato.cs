@@ -31,7 +31,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             // He starts by flashing to his standing spot beside the target, facing the look
             // direction.
             FlashTo(Frame(combo["minatoSide"], -combo["standDistance"], 0f), forward,
-                    wind: false, flash: true);
+                    strike: false, ghost: true);
         }
 
         public override void FixedUpdate()
@@ -44,7 +44,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
                 // The form animation is timed to span the window from form to climb.
                 PlayCrossfade("FullBody, Override", "RasenganForm",
                               "Roll.playbackRate", combo["climb"] - combo["form"], 0.05f);
-                FormOrb(0.30f, underMiddle, dur: 0.5f);
+                FormOrb(0.30f, underMiddle, growTime: 0.5f);
                 // The sphere is published under "Rasengan" only when the orb was actually made.
                 if (orb) Kizuna.Publish(gameObject, "Rasengan", orb.transform);
             }

@@ -30,7 +30,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             base.OnEnter();
             if (combo == null) return;
             FlashTo(Frame(combo["minatoSide"], -combo["standDistance"], 0f), forward,
-                    wind: false, flash: true);
+                    strike: false, ghost: true);
         }
 
         public override void FixedUpdate()
@@ -90,7 +90,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             Flash(k == 0 ? KizunaCombos.FlashMarkPoint(combo, target, forward) : Previous(k), 1.1f);
             // He lands just behind the hop's start, facing along it.
             FlashTo(Kizuna.Ground(enter - (from - enter).normalized * 0.8f, 3f, 6f),
-                    from - enter, wind: true, flash: true);
+                    from - enter, strike: true, ghost: true);
             Flash(enter, 1.4f);
         }
 
@@ -118,7 +118,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             KizunaCombos.FlashHop(combo, target, forward, last, out enter, out arrive);
             // He is grounded at the last hop's end and turned toward the target.
             FlashTo(Kizuna.Ground(arrive, 3f, 6f), target - arrive,
-                    wind: false, flash: true);
+                    strike: false, ghost: true);
             PlayThrow(0.1f);
             Flash(arrive, 1.2f);
         }
@@ -128,7 +128,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             // Just before the slam he flashes in close.
             closing = true;
             FlashTo(Frame(-1.2f, -2.6f, 0f), forward,
-                    wind: true, flash: true);
+                    strike: true, ghost: true);
         }
 
         void Last()

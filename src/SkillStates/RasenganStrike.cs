@@ -1,3 +1,4 @@
+using EntityStates;
 using MinatoMod.Modules;
 using MinatoMod.Survivors.Minato.Components;
 using MinatoMod.Survivors.Minato.KyuubiMode;

@@ -107,7 +107,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
             // his own marks count as enemies even if the search missed a
             // marked target; at most twelve in all
-            foreach (HurtBox hurtBox in HiraishinMarks.MarkedNear(characterBody, range: 60f, max: 12))
+            foreach (HurtBox hurtBox in HiraishinMarks.MarkedNear(characterBody, range: 60f, count: 12))
             {
                 // The search gives at most seven, but marks can raise the list to twelve. Then
                 // every target is hit once and the chain is longer than MaxChain.
@@ -226,7 +226,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 EffectManager.SpawnEffect(MinatoAssets.flashEffect, new EffectData { origin = lastCore, scale = 1.3f }, false);
                 EffectManager.SpawnEffect(MinatoAssets.flashEffect, new EffectData { origin = arrive, scale = 1.6f }, false);
             }
-            FlashStreak.Create(lastCore, arrive);
+            FlashStreak.Create(lastCore, arrive, 0.45f, 0.3f);
             lastCore = arrive;
             this.facing = facing;
             if (isAuthority && characterMotor)
@@ -238,7 +238,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             if (characterDirection) characterDirection.forward = this.facing;
             PlayCrossfade("FullBody, Override", (index % 2 == 0) ? "SenkoCut" : "HiraishinStrike",
                 "Roll.playbackRate", Mathf.Max(hop * 1.6f, 0.3f), 0.02f);
-            KunaiTrail.Emit(gameObject, decay: hop);
+            KunaiTrail.Emit(gameObject, hop);
             if (MinatoAssets.senkoSlashEffect)
                 EffectManager.SpawnEffect(MinatoAssets.senkoSlashEffect, new EffectData
                 {
@@ -271,7 +271,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 attack.Fire();
                 if (MinatoAssets.senkoHitSound)
                     EffectManager.SimpleSoundEffect(MinatoAssets.senkoHitSound.index, enemy.corePosition, true);
-                HiraishinArrival.Seal(spot, radius: 2f);
+                HiraishinArrival.Seal(spot, 2f, true);
             }
         }
 

@@ -1,5 +1,4 @@
 using EntityStates;
-using MinatoMod.SkillStates;
 using RoR2;
 using RoR2.Skills;
 using System;
