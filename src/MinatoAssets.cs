@@ -34,10 +34,10 @@ namespace MinatoMod.Survivors.Minato
         public static Material streakMaterial;
         public static Material ghostMaterial;
 
-        public static NetworkSounds kunaiHitSound;
-        public static NetworkSounds kunaiStickSound;
-        public static NetworkSounds rasenganBlastSound;
-        public static NetworkSounds senkoHitSound;
+        public static NetworkSoundEventDef kunaiHitSound;
+        public static NetworkSoundEventDef kunaiStickSound;
+        public static NetworkSoundEventDef rasenganBlastSound;
+        public static NetworkSoundEventDef senkoHitSound;
 
         internal static AssetBundle bundle;
 

@@ -19,7 +19,7 @@ namespace MinatoMod.Survivors.Minato.Components
 
 		private void OnDisable()
 		{
-			Modules.VoiceBox.Hush(gameObject);
+			Modules.StormVoice.Hush(gameObject);
 		}
 
 		private void Update()

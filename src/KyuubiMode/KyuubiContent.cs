@@ -1,3 +1,4 @@
+using EntityStates;
 using BepInEx.Configuration;
 using MinatoMod.Forms;
 using MinatoMod.Modules;
@@ -36,7 +37,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
         public static GameObject enterBurstEffect;
         public static GameObject cloneStrikeEffect;
         public static GameObject cloneKunaiProjectile;
-        public static NetworkSounds cloneImpactSound;
+        public static NetworkSoundEventDef cloneImpactSound;
 
         public static ConfigEntry<KeyboardShortcut> key;
 

@@ -1,0 +1,5 @@
+namespace MinatoMod.Forms
+{
+    // Marks the states that belong to a form's skills.
+    public interface IFormState { }
+}

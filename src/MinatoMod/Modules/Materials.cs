@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MinatoMod.Modules
+{
+    internal static class Materials
+    {
+        internal static void SetEmission(Material material, float emission, Color emissionColor) { throw null; }
+    }
+}

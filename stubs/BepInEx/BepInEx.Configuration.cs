@@ -1,0 +1,40 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using TMPro;
+using RoR2;
+using RoR2.Audio;
+using RoR2.Skills;
+using RoR2.UI;
+using RoR2.Projectile;
+using RoR2.Achievements;
+using RoR2.CharacterAI;
+using EntityStates;
+using KinematicCharacterController;
+using R2API;
+using Object = UnityEngine.Object;
+
+namespace BepInEx.Configuration
+{
+    public sealed partial class ConfigEntry<T>
+    {
+        public T Value { get; set; }
+    }
+    public partial struct KeyboardShortcut
+    {
+        public KeyboardShortcut(KeyCode mainKey, params KeyCode[] modifiers) { throw null; }
+    }
+}
+namespace BepInEx.Configuration
+{
+    public partial class ConfigFile
+    {
+        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) => throw null;
+    }
+}

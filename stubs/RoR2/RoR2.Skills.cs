@@ -1,0 +1,46 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using TMPro;
+using RoR2;
+using RoR2.Audio;
+using RoR2.Skills;
+using RoR2.UI;
+using RoR2.Projectile;
+using RoR2.Achievements;
+using RoR2.CharacterAI;
+using EntityStates;
+using KinematicCharacterController;
+using R2API;
+using Object = UnityEngine.Object;
+
+namespace RoR2.Skills
+{
+    public partial class SkillDef : UnityEngine.ScriptableObject
+    {
+        public virtual SkillDef.BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => throw null;
+        public virtual void OnFixedUpdate(GenericSkill skillSlot, float deltaTime) => throw null;
+        public partial class BaseSkillInstanceData
+        {
+        }
+    }
+    public partial class SteppedSkillDef : RoR2.Skills.SkillDef
+    {
+        public float stepGraceDuration;
+        public int stepCount;
+        public partial class InstanceData : RoR2.Skills.SkillDef.BaseSkillInstanceData
+        {
+            public int step;
+        }
+        public partial interface IStepSetter
+        {
+            void SetStep(int i);
+        }
+    }
+}

@@ -1,0 +1,1 @@
+namespace UnityEngine.SceneManagement { public static partial class SceneManager { } }
