@@ -22,12 +22,6 @@ using Object = UnityEngine.Object;
 
 namespace On.RoR2
 {
-    public static partial class HealthComponent
-    {
-        public static event HealthComponent.hook_TakeDamageProcess TakeDamageProcess;
-        public delegate void hook_TakeDamageProcess(orig_TakeDamageProcess orig, global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo);
-        public delegate void orig_TakeDamageProcess(global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo);
-    }
     public static partial class SkinDef
     {
         public static event SkinDef.hook_Awake Awake;

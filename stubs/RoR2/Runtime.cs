@@ -54,14 +54,6 @@ namespace RoR2
         {
         }
     }
-    public static partial class BodyCatalog
-    {
-        public static BodyIndex FindBodyIndex(string bodyName) => throw null;
-    }
-    public enum BodyIndex : int
-    {
-        None = -1,
-    }
     public partial class BuffDef : UnityEngine.ScriptableObject
     {
         public bool isHidden;
@@ -85,23 +77,6 @@ namespace RoR2
             Angle = 2,
             Distance = 1,
         }
-    }
-    public partial class CameraRigController : UnityEngine.MonoBehaviour
-    {
-        public GameObject target;
-        public bool enableFading;
-        public CameraState currentCameraState { get; set; }
-        public NetworkUser viewer { get; set; }
-        public static ReadOnlyCollection<CameraRigController> readOnlyInstancesList { get; set; }
-        public bool hasOverride { get; set; }
-        public bool IsOverrideCam(ICameraStateProvider cameraStateProvider) => throw null;
-        public void SetOverrideCam(ICameraStateProvider newOverrideCam, float lerpDuration = 1) => throw null;
-    }
-    public partial struct CameraState
-    {
-        public Quaternion rotation;
-        public Vector3 position;
-        public float fov;
     }
     public partial class CharacterBody : UnityEngine.MonoBehaviour
     {
@@ -163,16 +138,6 @@ namespace RoR2
         public PlayerCharacterMasterController playerCharacterMasterController { get; set; }
         public CharacterBody GetBody() => throw null;
     }
-    public partial class CharacterModel : UnityEngine.MonoBehaviour
-    {
-        public int invisibilityCount { get; set; }
-        public partial struct LightInfo
-        {
-        }
-        public partial struct RendererInfo
-        {
-        }
-    }
     public partial class CharacterMotor : UnityEngine.MonoBehaviour
     {
         public CapsuleCollider capsuleCollider;
@@ -211,21 +176,6 @@ namespace RoR2
         public DamageInfo damageInfo;
         public HealthComponent victim;
         public float damageDealt;
-    }
-    [System.Flags] public enum DamageSource : int
-    {
-        Hazard = 64,
-        Primary = 1,
-        Secondary = 2,
-        Special = 8,
-        Utility = 4,
-    }
-    [System.Flags] public enum DamageType : uint
-    {
-        BypassOneShotProtection = 1048576,
-        Generic = 0,
-        Stun1s = 32,
-        VoidDeath = 65536,
     }
     public partial struct DamageTypeCombo
     {
@@ -273,10 +223,6 @@ namespace RoR2
         public void SetNextStateToMain() => throw null;
         public void SetState(EntityState newState) => throw null;
     }
-    public partial class FadeToBlackManager : UnityEngine.MonoBehaviour
-    {
-        public static int fadeCount;
-    }
     public static partial class FriendlyFireManager
     {
         public static bool ShouldDirectHitProceed(HealthComponent victim, TeamIndex attackerTeamIndex) => throw null;
@@ -321,13 +267,6 @@ namespace RoR2
         public void Read(NetworkReader reader) => throw null;
         public void Write(NetworkWriter writer) => throw null;
     }
-    public partial interface ICameraStateProvider
-    {
-        bool IsHudAllowed(CameraRigController cameraRigController);
-        bool IsUserControlAllowed(CameraRigController cameraRigController);
-        bool IsUserLookAllowed(CameraRigController cameraRigController);
-        void GetCameraState(CameraRigController cameraRigController, ref CameraState cameraState);
-    }
     public partial class InputBankTest : UnityEngine.MonoBehaviour
     {
         public InputBankTest.ButtonState jump;
@@ -345,11 +284,6 @@ namespace RoR2
             public bool hasPressBeenClaimed;
         }
     }
-    public static partial class Language
-    {
-        public static string currentLanguageName { get; set; }
-        public static string GetString(string token) => throw null;
-    }
     public partial struct LayerIndex
     {
         public static LayerIndex entityPrecise;
@@ -358,10 +292,6 @@ namespace RoR2
         public LayerMask mask { get => throw null; set => throw null; }
         public int intVal { get => throw null; set => throw null; }
     }
-    public static partial class LegacyResourcesAPI
-    {
-        public static T Load<T>(string path) where T : Object => throw null;
-    }
     public partial class MinionOwnership : UnityEngine.MonoBehaviour
     {
         public CharacterMaster ownerMaster { get; set; }
@@ -369,11 +299,6 @@ namespace RoR2
     public partial class ModelLocator : UnityEngine.MonoBehaviour
     {
         public Transform modelTransform { get; set; }
-    }
-    public partial class NetworkUser : UnityEngine.Networking.NetworkBehaviour
-    {
-        public bool isLocalPlayer { get; set; }
-        public CharacterBody GetCurrentBody() => throw null;
     }
     public partial class OverlapAttack
     {
@@ -396,14 +321,6 @@ namespace RoR2
     {
         public MonoBehaviour[] componentsToDisableOnRagdoll;
         public Transform[] bones;
-    }
-    public sealed partial class RegisterAchievementAttribute : System.Attribute
-    {
-        public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null) { throw null; }
-    }
-    public partial class RoR2Application : UnityEngine.MonoBehaviour
-    {
-        public static RoR2Application instance { get; set; }
     }
     public static partial class RoR2Content
     {
@@ -440,61 +357,6 @@ namespace RoR2
         Special = 3,
         Utility = 2,
     }
-    public partial class SkinDef : UnityEngine.ScriptableObject
-    {
-        public CharacterModel.RendererInfo[] rendererInfos;
-        public GameObject rootObject;
-        public SkinDef.GameObjectActivation[] gameObjectActivations;
-        public SkinDef.MeshReplacement[] meshReplacements;
-        public SkinDef.MinionSkinReplacement[] minionSkinReplacements;
-        public SkinDef.ProjectileGhostReplacement[] projectileGhostReplacements;
-        public SkinDefParams skinDefParams;
-        public SkinDef[] baseSkins;
-        public Sprite icon;
-        public UnlockableDef unlockableDef;
-        public string nameToken;
-        public partial struct GameObjectActivation
-        {
-        }
-        public partial struct MeshReplacement
-        {
-        }
-        public partial struct MinionSkinReplacement
-        {
-        }
-        public partial struct ProjectileGhostReplacement
-        {
-        }
-    }
-    public partial class SkinDefParams : UnityEngine.ScriptableObject
-    {
-        public CharacterModel.LightInfo[] lightReplacements;
-        public CharacterModel.RendererInfo[] rendererInfos;
-        public SkinDefParams.GameObjectActivation[] gameObjectActivations;
-        public SkinDefParams.MeshReplacement[] meshReplacements;
-        public SkinDefParams.MinionSkinReplacement[] minionSkinReplacements;
-        public SkinDefParams.ProjectileGhostReplacement[] projectileGhostReplacements;
-        public partial struct GameObjectActivation
-        {
-            public GameObject gameObject;
-            public bool shouldActivate;
-        }
-        public partial struct MeshReplacement
-        {
-        }
-        public partial struct MinionSkinReplacement
-        {
-            public GameObject minionBodyPrefab;
-            public SkinDef minionSkin;
-        }
-        public partial struct ProjectileGhostReplacement
-        {
-        }
-    }
-    public partial class Stage : UnityEngine.Networking.NetworkBehaviour
-    {
-        public static event Action<Stage> onServerStageBegin;
-    }
     public partial class TeamComponent : UnityEngine.MonoBehaviour
     {
         public TeamIndex teamIndex { get; set; }
@@ -524,9 +386,6 @@ namespace RoR2
         public MonoBehaviour[] enterComponents;
         public MonoBehaviour[] exitComponents;
         public Transform visualTransform;
-    }
-    public partial class UnlockableDef : UnityEngine.ScriptableObject
-    {
     }
     public static partial class Util
     {
@@ -559,20 +418,29 @@ namespace RoR2
     public partial class PlayerCharacterMasterController : UnityEngine.MonoBehaviour
     {
     }
-}
-namespace RoR2
-{
     public partial class NetworkSoundEventDef : ScriptableObject
     {
         public NetworkSoundEventIndex index;
         public string eventName;
     }
-}
-namespace RoR2
-{
     public partial class EffectDef
     {
         public EffectDef(GameObject prefab) { throw null; }
         public GameObject prefab;
+    }
+    [System.Flags] public enum DamageSource : int
+    {
+        Hazard = 64,
+        Primary = 1,
+        Secondary = 2,
+        Special = 8,
+        Utility = 4,
+    }
+    [System.Flags] public enum DamageType : uint
+    {
+        BypassOneShotProtection = 1048576,
+        Generic = 0,
+        Stun1s = 32,
+        VoidDeath = 65536,
     }
 }

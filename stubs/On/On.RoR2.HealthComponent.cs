@@ -1,0 +1,31 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using TMPro;
+using RoR2;
+using RoR2.Audio;
+using RoR2.Skills;
+using RoR2.UI;
+using RoR2.Projectile;
+using RoR2.Achievements;
+using RoR2.CharacterAI;
+using EntityStates;
+using KinematicCharacterController;
+using R2API;
+using Object = UnityEngine.Object;
+
+namespace On.RoR2
+{
+    public static partial class HealthComponent
+    {
+        public static event HealthComponent.hook_TakeDamageProcess TakeDamageProcess;
+        public delegate void hook_TakeDamageProcess(orig_TakeDamageProcess orig, global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo);
+        public delegate void orig_TakeDamageProcess(global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo);
+    }
+}
