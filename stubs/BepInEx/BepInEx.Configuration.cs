@@ -1,40 +1,96 @@
+// Stand-in for BepInEx.Configuration: a .cfg file of [Section] / "Key = Value" entries, bound to typed entries.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
 
-namespace BepInEx.Configuration
+namespace BepInEx.Configuration;
+
+public partial class ConfigFile
 {
-    public sealed partial class ConfigEntry<T>
+    readonly string path;
+    readonly Dictionary<(string, string), string> stored = new Dictionary<(string, string), string>();
+    readonly Dictionary<(string section, string key), (object entry, string description, Func<string> text)> bound = new Dictionary<(string, string), (object, string, Func<string>)>();
+
+    public ConfigFile(string configPath, bool saveOnInit)
     {
-        public T Value { get; set; }
+        path = configPath;
+        string section = "";
+        foreach (string line in File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Trim()) : new string[0])
+        {
+            int eq = line.IndexOf('=');
+            if (line.StartsWith("[")) section = line.Trim('[', ']');
+            else if (!line.StartsWith("#") && eq > 0) stored[(section, line.Substring(0, eq).Trim())] = line.Substring(eq + 1).Trim();
+        }
+        if (saveOnInit) Save();
     }
-    public partial struct KeyboardShortcut
+
+    // The value in the file if there is one, else the default, which is written to the file.
+    public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
     {
-        public KeyboardShortcut(KeyCode mainKey, params KeyCode[] modifiers) { throw null; }
+        if (bound.TryGetValue((section, key), out var old)) return (ConfigEntry<T>)old.entry;
+        ConfigEntry<T> entry = new ConfigEntry<T>(this, defaultValue);
+        if (stored.TryGetValue((section, key), out string text)) entry.value = (T)Parse(text, typeof(T));
+        bound[(section, key)] = (entry, $"## {description}\n# Default value: {Text(defaultValue)}\n", () => Text(entry.Value));
+        Save();
+        return entry;
+    }
+
+    internal void Save()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+        File.WriteAllText(path, string.Concat(bound.GroupBy(e => e.Key.section).Select(g =>
+            $"[{g.Key}]\n\n" + string.Concat(g.Select(e => $"{e.Value.description}{e.Key.key} = {e.Value.text()}\n\n")))));
+    }
+
+    static string Text(object value) => value is bool b ? (b ? "true" : "false") : value is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+
+    static object Parse(string text, Type type)
+    {
+        if (type == typeof(KeyboardShortcut)) return KeyboardShortcut.Deserialize(text);
+        return type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 }
-namespace BepInEx.Configuration
+
+public sealed partial class ConfigEntry<T>
 {
-    public partial class ConfigFile
+    readonly ConfigFile file;
+    internal T value;
+    internal ConfigEntry(ConfigFile file, T defaultValue)
     {
-        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) => throw null;
+        this.file = file;
+        value = defaultValue;
+        DefaultValue = defaultValue;
     }
+    public object DefaultValue { get; }
+    // Setting the value saves the file.
+    public T Value
+    {
+        get => value;
+        set
+        {
+            this.value = value;
+            file.Save();
+        }
+    }
+}
+
+public partial struct KeyboardShortcut
+{
+    readonly KeyCode[] keys;
+    public KeyboardShortcut(KeyCode mainKey, params KeyCode[] modifiers) { keys = new[] { mainKey }.Concat(modifiers).ToArray(); }
+    public KeyCode MainKey => keys?[0] ?? KeyCode.None;
+    public IEnumerable<KeyCode> Modifiers => keys?.Skip(1) ?? Enumerable.Empty<KeyCode>();
+    public override string ToString() => MainKey == KeyCode.None ? "Not set" : string.Join(" + ", Modifiers.Concat(new[] { MainKey }));
+    public static KeyboardShortcut Deserialize(string str)
+    {
+        KeyCode[] parts = str.Split(new[] { '+', ' ' }, StringSplitOptions.RemoveEmptyEntries)
+            .Select(s => Enum.TryParse(s, true, out KeyCode k) ? k : KeyCode.None).ToArray();
+        return parts.Length == 0 || parts.Contains(KeyCode.None) ? default : new KeyboardShortcut(parts.Last(), parts.Take(parts.Length - 1).ToArray());
+    }
+    // The main key went down this frame while every modifier is held.
+    public bool IsDown() => MainKey != KeyCode.None && Input.GetKeyDown(MainKey) && Modifiers.All(Input.GetKey);
+    public bool IsPressed() => MainKey != KeyCode.None && Input.GetKey(MainKey) && Modifiers.All(Input.GetKey);
 }

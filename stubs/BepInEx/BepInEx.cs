@@ -1,4 +1,6 @@
+// Stand-in for BepInEx: the plugin base with its logger and config file, the plugin attributes, and paths.
 using System;
+using System.IO;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using UnityEngine;
@@ -7,6 +9,12 @@ namespace BepInEx
 {
     public abstract partial class BaseUnityPlugin : MonoBehaviour
     {
+        protected BaseUnityPlugin()
+        {
+            BepInPlugin info = (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin));
+            Logger = new ManualLogSource(info.Name);
+            Config = new ConfigFile(Path.Combine(Paths.ConfigPath, info.GUID + ".cfg"), true);
+        }
         public ManualLogSource Logger { get; }
         public ConfigFile Config { get; }
     }
@@ -14,7 +22,11 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class)]
     public partial class BepInPlugin : Attribute
     {
-        public BepInPlugin(string GUID, string Name, string Version) { throw null; }
+        public BepInPlugin(string GUID, string Name, string Version)
+        {
+            this.GUID = GUID;
+            this.Name = Name;
+        }
         public string GUID { get; }
         public string Name { get; }
     }
@@ -22,7 +34,13 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public partial class BepInDependency : Attribute
     {
-        public BepInDependency(string DependencyGUID) { throw null; }
+        public BepInDependency(string DependencyGUID) { }
+    }
+
+    // Host-settable.
+    public static partial class Paths
+    {
+        public static string ConfigPath { get; set; } = "BepInEx/config";
     }
 }
 
@@ -30,8 +48,11 @@ namespace BepInEx.Logging
 {
     public partial class ManualLogSource
     {
-        public void LogInfo(object data) => throw null;
-        public void LogWarning(object data) => throw null;
-        public void LogError(object data) => throw null;
+        readonly string source;
+        public ManualLogSource(string sourceName) { source = sourceName; }
+        public void LogInfo(object data) => Write("Info   ", data);
+        public void LogWarning(object data) => Write("Warning", data);
+        public void LogError(object data) => Write("Error  ", data);
+        void Write(string level, object data) => Engine.Log($"[{level}: {source}] {data}");
     }
 }

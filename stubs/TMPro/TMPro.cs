@@ -1,45 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
+// Stand-in for TextMesh Pro: a UI text that keeps its text and settings.
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
 
-namespace TMPro
+namespace TMPro;
+
+public enum FontStyles : int { Bold = 1 }
+
+public enum TextAlignmentOptions : int { Top = 258 }
+
+public partial class TextMeshProUGUI : UnityEngine.UI.Graphic
 {
-    public enum FontStyles : int
-    {
-        Bold = 0,
-    }
-    public enum TextAlignmentOptions : int
-    {
-        Top = 0,
-    }
-    public partial class TextMeshProUGUI : UnityEngine.UI.Graphic
-    {
-        public FontStyles fontStyle { get; set; }
-        public TMP_FontAsset font { get; set; }
-        public TextAlignmentOptions alignment { get; set; }
-        public bool enableWordWrapping { get; set; }
-        public float fontSize { get; set; }
-        public string text { get; set; }
-    }
-    public partial class TMP_FontAsset : UnityEngine.ScriptableObject
-    {
-    }
+    public string text { get; set; } = "";
+    public TMP_FontAsset font { get; set; }
+    public float fontSize { get; set; } = 36f;
+    public FontStyles fontStyle { get; set; }
+    public TextAlignmentOptions alignment { get; set; }
+    public bool enableWordWrapping { get; set; } = true;
 }
+
+public partial class TMP_FontAsset : ScriptableObject { }

@@ -1,48 +1,57 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
+// Stand-in for UnityEngine.Networking (UNet): one player who hosts, and writers/readers that really write and read.
+using System.IO;
+using System.Linq;
 
-namespace UnityEngine.Networking
+namespace UnityEngine.Networking;
+
+public static partial class NetworkServer
 {
-    public partial class NetworkReader
+    public static bool active => true;
+}
+
+public partial class NetworkClient
+{
+    public static bool active => true;
+}
+
+public partial class NetworkBehaviour : MonoBehaviour
+{
+    public bool isServer => true;
+    public bool hasAuthority => true;
+    public bool isLocalPlayer => true;
+}
+
+public partial class NetworkWriter
+{
+    readonly MemoryStream stream = new MemoryStream();
+    readonly BinaryWriter w;
+    public NetworkWriter() { w = new BinaryWriter(stream); }
+    public byte[] ToArray() => stream.ToArray();
+    public void Write(int value) => w.Write(value);
+    public void Write(bool value) => w.Write(value);
+    public void Write(byte value) => w.Write(value);
+    public void Write(Vector3 value)
     {
-        public GameObject ReadGameObject() => throw null;
-        public Vector3 ReadVector3() => throw null;
-        public bool ReadBoolean() => throw null;
-        public byte ReadByte() => throw null;
-        public int ReadInt32() => throw null;
+        w.Write(value.x);
+        w.Write(value.y);
+        w.Write(value.z);
     }
-    public static partial class NetworkServer
+    // By instance id; 0 for none.
+    public void Write(GameObject value) => w.Write(value ? value.GetInstanceID() : 0);
+}
+
+public partial class NetworkReader
+{
+    readonly BinaryReader r;
+    public NetworkReader(byte[] buffer) { r = new BinaryReader(new MemoryStream(buffer)); }
+    public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
+    public int ReadInt32() => r.ReadInt32();
+    public bool ReadBoolean() => r.ReadBoolean();
+    public byte ReadByte() => r.ReadByte();
+    public Vector3 ReadVector3() => new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
+    public GameObject ReadGameObject()
     {
-        public static bool active { get; set; }
-    }
-    public partial class NetworkWriter
-    {
-        public void Write(GameObject value) => throw null;
-        public void Write(Vector3 value) => throw null;
-        public void Write(bool value) => throw null;
-        public void Write(byte value) => throw null;
-        public void Write(int value) => throw null;
-    }
-    public partial class NetworkBehaviour : UnityEngine.MonoBehaviour
-    {
+        int id = r.ReadInt32();
+        return Engine.objects.FirstOrDefault(g => g.GetInstanceID() == id);
     }
 }

@@ -1,42 +1,22 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
+// Stand-in for UnityEngine.UI: graphics keep their values; a graphic's object gets a RectTransform.
+namespace UnityEngine.UI;
 
-namespace UnityEngine.UI
+[RequireComponent(typeof(RectTransform))]
+public partial class Graphic : MonoBehaviour
 {
-    public partial class Graphic : UnityEngine.MonoBehaviour
-    {
-        public Color color { get; set; }
-        public RectTransform rectTransform { get; set; }
-        public bool raycastTarget { get; set; }
-    }
-    public partial class Image : UnityEngine.UI.Graphic
-    {
-        public Sprite sprite { get; set; }
-    }
-    public partial class LayoutElement : UnityEngine.MonoBehaviour
-    {
-        public bool ignoreLayout { get; set; }
-    }
-    public partial class RawImage : UnityEngine.UI.Graphic
-    {
-    }
+    public Color color { get; set; } = Color.white;
+    public RectTransform rectTransform => transform as RectTransform;
+    public bool raycastTarget { get; set; } = true;
+}
+
+public partial class Image : Graphic
+{
+    public Sprite sprite { get; set; }
+}
+
+public partial class RawImage : Graphic { }
+
+public partial class LayoutElement : MonoBehaviour
+{
+    public bool ignoreLayout { get; set; }
 }

@@ -1,34 +1,20 @@
-using System;
-using System.Collections;
+// Stand-in for the Wwise sound engine's Unity API: emitter ids and per-emitter output volumes.
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
 
-public partial class AkGameObj : UnityEngine.MonoBehaviour
-{
-}
-public enum AKRESULT : int
-{
-    AK_Success = 1,
-}
+public partial class AkGameObj : MonoBehaviour { }
+
+public enum AKRESULT : int { AK_Success = 1, AK_Fail = 2 }
+
 public static partial class AkSoundEngine
 {
-    public static AKRESULT SetGameObjectOutputBusVolume(ulong in_emitterID, ulong in_listenerID, float in_fControlValue) => throw null;
-    public static ulong GetAkGameObjectID(GameObject gameObject) => throw null;
+    internal static readonly Dictionary<ulong, float> volumes = new Dictionary<ulong, float>();
+    // Ids of objects that are gone, or never were, are invalid (ulong.MaxValue).
+    public static ulong GetAkGameObjectID(GameObject gameObject) => gameObject ? (ulong)gameObject.GetInstanceID() : ulong.MaxValue;
+    public static AKRESULT SetGameObjectOutputBusVolume(ulong in_emitterID, ulong in_listenerID, float in_fControlValue)
+    {
+        if (in_emitterID == ulong.MaxValue) return AKRESULT.AK_Fail;
+        volumes[in_emitterID] = in_fControlValue;
+        return AKRESULT.AK_Success;
+    }
 }
