@@ -1,31 +1,22 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-
+// Stand-in for MonoMod's hook on RoR2.HealthComponent.TakeDamageProcess: the last hook added runs first, each calling orig.
 namespace On.RoR2
 {
     public static partial class HealthComponent
     {
-        public static event HealthComponent.hook_TakeDamageProcess TakeDamageProcess;
+        public static event hook_TakeDamageProcess TakeDamageProcess;
+
         public delegate void hook_TakeDamageProcess(orig_TakeDamageProcess orig, global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo);
         public delegate void orig_TakeDamageProcess(global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo);
+
+        internal static void Run(global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo, orig_TakeDamageProcess original)
+        {
+            orig_TakeDamageProcess call = original;
+            foreach (hook_TakeDamageProcess hook in TakeDamageProcess?.GetInvocationList() ?? new System.Delegate[0])
+            {
+                orig_TakeDamageProcess next = call;
+                call = (s, d) => hook(next, s, d);
+            }
+            call(self, damageInfo);
+        }
     }
 }

@@ -1,103 +1,341 @@
+// Stand-in for RoR2's entity states: EntityStateMachine, EntityState, BaseState, the character main state, spawn and death.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using EntityStates;
+using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
+
+namespace RoR2
+{
+    // Runs one state at a time; a next state set now takes over at the start of the next tick.
+    public partial class EntityStateMachine : MonoBehaviour
+    {
+        public string customName;
+        public SerializableEntityStateType initialStateType, mainStateType;
+        public EntityState state { get; private set; }
+        EntityState nextState;
+
+        internal CharacterBody body;
+        internal CharacterMotor motor;
+        internal CharacterDirection direction;
+        internal InputBankTest inputBank;
+        internal SkillLocator skillLocator;
+        internal HealthComponent health;
+        internal ModelLocator modelLocator;
+
+        void Awake()
+        {
+            body = GetComponent<CharacterBody>();
+            motor = GetComponent<CharacterMotor>();
+            direction = GetComponent<CharacterDirection>();
+            inputBank = GetComponent<InputBankTest>();
+            skillLocator = GetComponent<SkillLocator>();
+            health = GetComponent<HealthComponent>();
+            modelLocator = GetComponent<ModelLocator>();
+        }
+
+        // A fresh body's Body machine starts in the body's preferred initial state when it has one.
+        void Start()
+        {
+            if (state != null || nextState != null) return;
+            SerializableEntityStateType first = initialStateType;
+            if (customName == "Body" && body && body.preferredInitialStateType.stateType != null) first = body.preferredInitialStateType;
+            SetState(first.Instantiate());
+        }
+
+        public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName)
+        {
+            return Array.Find(gameObject.transform.GetComponents<EntityStateMachine>(), m => m.customName == customName);
+        }
+
+        public void SetState(EntityState newState)
+        {
+            nextState = null;
+            newState.outer = this;
+            EntityState old = state;
+            old?.OnExit();
+            state = newState;
+            Engine.Log($"state {Util.Name(this)}.{customName}: {old?.GetType().Name ?? "none"} -> {newState.GetType().Name}");
+            newState.OnEnter();
+        }
+
+        public void SetNextState(EntityState newNextState)
+        {
+            newNextState.outer = this;
+            nextState = newNextState;
+        }
+
+        public void SetNextStateToMain() => SetNextState(mainStateType.Instantiate());
+
+        internal bool CanInterruptState(InterruptPriority interruptPriority)
+        {
+            EntityState current = nextState ?? state;
+            return current == null || current.GetMinimumInterruptPriority() <= interruptPriority;
+        }
+
+        internal bool HasPendingState() => nextState != null;
+
+        public bool SetInterruptState(EntityState newNextState, InterruptPriority interruptPriority)
+        {
+            if (!CanInterruptState(interruptPriority)) return false;
+            SetNextState(newNextState);
+            return true;
+        }
+
+        public bool IsInMainState() => state != null && state.GetType() == mainStateType.stateType;
+
+        void FixedUpdate()
+        {
+            if (nextState != null) SetState(nextState);
+            state?.FixedUpdate();
+        }
+
+        void Update()
+        {
+            if (nextState != null) SetState(nextState);
+            state?.Update();
+        }
+
+        void OnDestroy() => state?.OnExit();
+    }
+}
 
 namespace EntityStates
 {
-    public partial class BaseCharacterMain : EntityStates.BaseState
+    public partial struct SerializableEntityStateType
     {
-        public bool hasCharacterDirection;
-        public bool hasCharacterMotor;
-        public bool hasInputBank;
-        public Animator modelAnimator { get; set; }
-        public Vector3 estimatedVelocity { get; set; }
+        public SerializableEntityStateType(Type stateType) { this.stateType = stateType; }
+        public Type stateType { get; set; }
+        internal EntityState Instantiate() => (EntityState)Activator.CreateInstance(stateType);
     }
-    public partial class BaseSkillState : EntityStates.BaseState
-    {
-    }
-    public partial class BaseState : EntityStates.EntityState
-    {
-        public float attackSpeedStat;
-        public float damageStat;
-        public float moveSpeedStat;
-        public bool isGrounded { get; set; }
-        public HitBoxGroup FindHitBoxGroup(string groupName) => throw null;
-        public Ray GetAimRay() => throw null;
-        public bool RollCrit() => throw null;
-        public void StartAimMode(float duration = 2, bool snap = false) => throw null;
-    }
-    public partial class EntityState
-    {
-        public EntityStateMachine outer;
-        public CharacterBody characterBody { get; set; }
-        public CharacterDirection characterDirection { get; set; }
-        public CharacterMotor characterMotor { get; set; }
-        public GameObject gameObject { get; set; }
-        public InputBankTest inputBank { get; set; }
-        public SkillLocator skillLocator { get; set; }
-        public Transform transform { get; set; }
-        public bool isAuthority { get; set; }
-        public float age { get; set; }
-        public float fixedAge { get; set; }
-        public AimAnimator GetAimAnimator() => throw null;
-        public virtual InterruptPriority GetMinimumInterruptPriority() => throw null;
-        public T GetComponent<T>() where T : Component => throw null;
-        public TeamIndex GetTeam() => throw null;
-        public Transform FindModelChild(string childName) => throw null;
-        public Transform GetModelTransform() => throw null;
-        public virtual void FixedUpdate() => throw null;
-        public virtual void OnDeserialize(NetworkReader reader) => throw null;
-        public virtual void OnEnter() => throw null;
-        public virtual void OnExit() => throw null;
-        public virtual void OnSerialize(NetworkWriter writer) => throw null;
-        public void PlayAnimation(string layerName, string animationStateName) => throw null;
-        public void PlayCrossfade(string layerName, string animationStateName, float crossfadeDuration) => throw null;
-        public void PlayCrossfade(string layerName, string animationStateName, string playbackRateParam, float duration, float crossfadeDuration) => throw null;
-        public virtual void Update() => throw null;
-    }
-    public partial class GenericCharacterMain : EntityStates.BaseCharacterMain
-    {
-        public Vector3 moveVector;
-        public bool jumpInputReceived;
-        public virtual void ProcessJump() => throw null;
-    }
-    public partial class Idle : EntityStates.EntityState
-    {
-        public Idle() { throw null; }
-    }
+
     public enum InterruptPriority : int
     {
         Any = 0,
-        Death = 6,
-        PrioritySkill = 2,
         Skill = 1,
+        PrioritySkill = 2,
+        Death = 6,
     }
-    public partial struct SerializableEntityStateType
+
+    public partial class EntityState
     {
-        public SerializableEntityStateType(Type stateType) { throw null; }
+        public EntityStateMachine outer;
+        public float age { get; set; }
+        public float fixedAge { get; set; }
+
+        public GameObject gameObject => outer.gameObject;
+        public Transform transform => outer.transform;
+        public bool isAuthority => true;
+        public CharacterBody characterBody => outer.body;
+        public CharacterMotor characterMotor => outer.motor;
+        public CharacterDirection characterDirection => outer.direction;
+        public InputBankTest inputBank => outer.inputBank;
+        public SkillLocator skillLocator => outer.skillLocator;
+        public HealthComponent healthComponent => outer.health;
+        public ModelLocator modelLocator => outer.modelLocator;
+
+        public virtual void OnEnter()
+        {
+        }
+
+        public virtual void OnExit()
+        {
+        }
+
+        public virtual void FixedUpdate() => fixedAge += Time.fixedDeltaTime;
+
+        public virtual void Update() => age += Time.deltaTime;
+
+        public virtual void OnSerialize(NetworkWriter writer)
+        {
+        }
+
+        public virtual void OnDeserialize(NetworkReader reader)
+        {
+        }
+
+        public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
+
+        public T GetComponent<T>() where T : Component => outer.GetComponent<T>();
+
+        public TeamIndex GetTeam() => characterBody && characterBody.teamComponent ? characterBody.teamComponent.teamIndex : TeamIndex.None;
+
+        public Transform GetModelTransform() => modelLocator ? modelLocator.modelTransform : null;
+
+        public Animator GetModelAnimator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<Animator>() : null;
+        }
+
+        public AimAnimator GetAimAnimator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<AimAnimator>() : null;
+        }
+
+        public Transform FindModelChild(string childName)
+        {
+            Transform model = GetModelTransform();
+            ChildLocator locator = model ? model.GetComponent<ChildLocator>() : null;
+            return locator ? locator.FindChild(childName) : null;
+        }
+
+        public void PlayAnimation(string layerName, string animationStateName)
+        {
+            Animator animator = GetModelAnimator();
+            if (animator) animator.Play(animationStateName, animator.GetLayerIndex(layerName), 0f);
+        }
+
+        public void PlayCrossfade(string layerName, string animationStateName, float crossfadeDuration) => PlayAnimation(layerName, animationStateName);
+
+        public void PlayCrossfade(string layerName, string animationStateName, string playbackRateParam, float duration, float crossfadeDuration)
+        {
+            Animator animator = GetModelAnimator();
+            if (animator) animator.SetFloat(playbackRateParam, 1f);
+            PlayAnimation(layerName, animationStateName);
+        }
     }
-    public partial class SpawnTeleporterState : EntityStates.BaseState
+
+    public partial class BaseState : EntityState
+    {
+        public float damageStat, attackSpeedStat = 1f, moveSpeedStat;
+        public bool isGrounded => characterMotor && characterMotor.isGrounded;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            if (!characterBody) return;
+            damageStat = characterBody.damage;
+            attackSpeedStat = characterBody.attackSpeed;
+            moveSpeedStat = characterBody.moveSpeed;
+        }
+
+        public Ray GetAimRay() => inputBank ? new Ray(inputBank.aimOrigin, inputBank.aimDirection) : new Ray(transform.position, transform.forward);
+
+        public bool RollCrit() => characterBody && characterBody.RollCrit();
+
+        // The body turns to the aim and keeps facing it for the duration.
+        public void StartAimMode(float duration = 2, bool snap = false)
+        {
+            Vector3 aim = GetAimRay().direction;
+            if (characterDirection)
+            {
+                if (snap) characterDirection.forward = aim;
+                else characterDirection.moveVector = aim;
+            }
+            if (characterBody) characterBody.SetAimTimer(duration);
+        }
+
+        public HitBoxGroup FindHitBoxGroup(string groupName)
+        {
+            Transform model = GetModelTransform();
+            return model ? Array.Find(model.GetComponents<HitBoxGroup>(), g => g.groupName == groupName) : null;
+        }
+    }
+
+    public partial class BaseSkillState : BaseState
     {
     }
-    public partial class GenericCharacterDeath : EntityStates.BaseState
+
+    public partial class BaseCharacterMain : BaseState
     {
+        public bool hasCharacterMotor, hasCharacterDirection, hasInputBank;
+        public Animator modelAnimator { get; private set; }
+        public Vector3 estimatedVelocity { get; private set; }
+        Vector3 lastPosition;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            modelAnimator = GetModelAnimator();
+            hasCharacterMotor = characterMotor;
+            hasCharacterDirection = characterDirection;
+            hasInputBank = inputBank;
+            lastPosition = transform.position;
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            estimatedVelocity = (transform.position - lastPosition) / Time.fixedDeltaTime;
+            lastPosition = transform.position;
+        }
+    }
+
+    // Each tick: moves, sprints and jumps from the input bank, and fires the skills whose buttons are down.
+    public partial class GenericCharacterMain : BaseCharacterMain
+    {
+        public Vector3 moveVector;
+        public bool jumpInputReceived;
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (!isAuthority || !hasInputBank) return;
+            moveVector = inputBank.moveVector;
+            jumpInputReceived = inputBank.jump.justPressed;
+
+            if (hasCharacterMotor) characterMotor.moveDirection = moveVector;
+            if (hasCharacterDirection) characterDirection.moveVector = characterBody.shouldAim ? inputBank.aimDirection : moveVector;
+            characterBody.isSprinting = inputBank.sprint.down && moveVector.sqrMagnitude > 0.01f;
+            ProcessJump();
+
+            if (!skillLocator) return;
+            HandleSkill(skillLocator.primary, ref inputBank.skill1);
+            HandleSkill(skillLocator.secondary, ref inputBank.skill2);
+            HandleSkill(skillLocator.utility, ref inputBank.skill3);
+            HandleSkill(skillLocator.special, ref inputBank.skill4);
+        }
+
+        // A skill that must be pressed fires once per press; others fire whenever ready while held.
+        static void HandleSkill(GenericSkill skill, ref InputBankTest.ButtonState button)
+        {
+            if (!skill || !button.down || (skill.mustKeyPress && button.hasPressBeenClaimed)) return;
+            if (skill.ExecuteIfReady()) button.hasPressBeenClaimed = true;
+        }
+
+        public virtual void ProcessJump()
+        {
+            if (!hasCharacterMotor || !jumpInputReceived || characterMotor.jumpCount >= characterBody.maxJumpCount) return;
+            Vector3 flat = new Vector3(characterMotor.moveDirection.x, 0f, characterMotor.moveDirection.z).normalized;
+            characterMotor.velocity = flat * characterBody.moveSpeed + Vector3.up * characterBody.jumpPower;
+            characterMotor.Motor.ForceUnground();
+            characterMotor.jumpCount++;
+        }
+    }
+
+    public partial class Idle : EntityState
+    {
+    }
+
+    // A short arrival, then the main state.
+    public partial class SpawnTeleporterState : BaseState
+    {
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (fixedAge >= 1f) outer.SetNextStateToMain();
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
+    }
+
+    // The body stops where it fell and is removed a few seconds later.
+    public partial class GenericCharacterDeath : BaseState
+    {
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            if (characterMotor) characterMotor.moveDirection = Vector3.zero;
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (fixedAge >= 4f) UnityEngine.Object.Destroy(gameObject);
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
     }
 }

@@ -1,28 +1,19 @@
+// Stand-in for RoR2's ChildLocator (named children of a model) and the HG and RoR2.Networking namespaces the mod imports.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
 
-public partial class ChildLocator : UnityEngine.MonoBehaviour
+public partial class ChildLocator : MonoBehaviour
 {
-    public Transform FindChild(string childName) => throw null;
+    public NameTransformPair[] transformPairs = new NameTransformPair[0];
+
+    public Transform FindChild(string childName) => Array.Find(transformPairs, p => p.name == childName).transform;
+
+    public partial struct NameTransformPair
+    {
+        public string name;
+        public Transform transform;
+    }
 }
+
 namespace HG { public static partial class HGArrayUtilities { } }
 namespace RoR2.Networking { public partial class NetworkManagerSystem { } }
