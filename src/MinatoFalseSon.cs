@@ -18,7 +18,7 @@ namespace MinatoMod.Survivors.Minato
 
         public override BodyIndex LookUpRequiredBodyIndex()
         {
-            return BodyCatalog.FindBodyIndex("QuaneniaMinatoBody");
+            return BodyCatalog.FindBodyIndex("MinatoBody");
         }
 
         public override void OnBodyRequirementMet()

@@ -13,7 +13,7 @@ namespace MinatoMod.Survivors.Minato
         public const string unlockableIdentifier = "Skins.Quanenia.Minato.Mastery";
         private static UnlockableDef unlockable;
 
-        public override string RequiredCharacterBody => "QuaneniaMinatoBody";
+        public override string RequiredCharacterBody => "MinatoBody";
         /// <summary>
         /// A coefficient of 3 is what the description calls Monsoon.
         /// </summary>

@@ -1,31 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-
+// Stand-in for MonoMod's hook events on RoR2.UI.HUD: the hooks wrap the original, the last added outermost.
 namespace On.RoR2.UI
 {
     public static partial class HUD
     {
-        public static event HUD.hook_Awake Awake;
+        public static event hook_Awake Awake;
         public delegate void orig_Awake(global::RoR2.UI.HUD self);
         public delegate void hook_Awake(orig_Awake orig, global::RoR2.UI.HUD self);
+
+        internal static void Run(orig_Awake orig, global::RoR2.UI.HUD self)
+        {
+            if (Awake != null) foreach (hook_Awake hook in Awake.GetInvocationList()) { var inner = orig; orig = s => hook(inner, s); }
+            orig(self);
+        }
     }
 }

@@ -1,29 +1,16 @@
+// Stand-in for the game's False Son death: his death state tells the world he has fallen.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
 
 namespace EntityStates.FalseSonBoss
 {
-    public partial class SkyJumpDeathState : EntityStates.BaseState
+    public partial class SkyJumpDeathState : GenericCharacterDeath
     {
         public static event Action falseSonDeathEvent;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            falseSonDeathEvent?.Invoke();
+        }
     }
 }

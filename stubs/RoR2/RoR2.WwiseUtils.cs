@@ -1,29 +1,17 @@
-using System;
-using System.Collections;
+// Stand-in for RoR2's sound bank loader: loads its banks on Start, each bank once.
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
 
 namespace RoR2.WwiseUtils
 {
-    public partial class SoundbankLoader : UnityEngine.MonoBehaviour
+    public partial class SoundbankLoader : MonoBehaviour
     {
+        static readonly HashSet<string> loaded = new HashSet<string>();
         public string[] soundbankStrings;
+
+        void Start()
+        {
+            foreach (var bank in soundbankStrings) if (loaded.Add(bank)) Engine.Log("soundbank: " + bank);
+        }
     }
 }

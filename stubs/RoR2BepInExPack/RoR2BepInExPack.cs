@@ -1,32 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-
+// Stand-in for RoR2BepInExPack's table of the game's asset addresses.
 namespace RoR2BepInExPack
 {
     public static partial class GameAssetPathsBetter
     {
         public static partial class RoR2_Base_Bandit2
         {
-            public const string Bandit2ShivProjectile_prefab = "";
+            public const string Bandit2ShivProjectile_prefab = "RoR2/Base/Bandit2/Bandit2ShivProjectile.prefab";
         }
     }
 }

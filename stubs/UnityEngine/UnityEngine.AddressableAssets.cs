@@ -1,33 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
+// Stand-in for Unity's Addressables: the game's assets by address, loaded at once from the game-asset stand-in.
 using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
 
 namespace UnityEngine.AddressableAssets
 {
     public static partial class Addressables
     {
-        public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key) => throw null;
+        public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key) => new AsyncOperationHandle<T>(RoR2.GameAssets.Load(key as string) is T asset ? asset : default);
     }
+
     public partial class AssetReferenceT<T>
     {
-        public AssetReferenceT(string guid) { throw null; }
+        public AssetReferenceT(string guid) { }
     }
 }

@@ -1,29 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Audio;
-using RoR2.Skills;
-using RoR2.UI;
-using RoR2.Projectile;
-using RoR2.Achievements;
-using RoR2.CharacterAI;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-
+// Stand-in for Unity's async load handle: the load is already done.
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     public partial struct AsyncOperationHandle<T>
     {
-        public T WaitForCompletion() => throw null;
+        readonly T result;
+        internal AsyncOperationHandle(T result) => this.result = result;
+        public T WaitForCompletion() => result;
     }
 }

@@ -4,6 +4,11 @@ namespace MinatoMod.Modules
 {
     internal static class Materials
     {
-        internal static void SetEmission(Material material, float emission, Color emissionColor) { throw null; }
+        // The game's standard shader reads its glow from these two properties.
+        internal static void SetEmission(Material material, float emission, Color emissionColor)
+        {
+            material.SetFloat("_EmPower", emission);
+            material.SetColor("_EmColor", emissionColor);
+        }
     }
 }
