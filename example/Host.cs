@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using BepInEx;
+using RoR2;
+using RoR2.ContentManagement;
+using UnityEngine;
+
+namespace MinatoHost
+{
+    // What BepInEx and the game do for the mod: load the plugin, load content, run a stage with a
+    // player, and feed the player's input.
+    public class Host
+    {
+        public Run run;
+        public CharacterBody player;
+        public Vector3? aimPoint;
+        public Vector3 move;
+
+        public static Host Boot(string configPath = "BepInEx/config")
+        {
+            Paths.ConfigPath = configPath;
+            // As BepInEx does: the [BepInPlugin] class of the mod's assembly, on a new GameObject.
+            Assembly mod = Assembly.Load("MinatoMod");
+            Type pluginType = mod.GetTypes().First(t => t.GetCustomAttribute<BepInPlugin>() != null);
+            var manager = new GameObject("BepInEx_Manager");
+            UnityEngine.Object.DontDestroyOnLoad(manager);
+            manager.AddComponent(pluginType);
+            ContentManager.Load();
+            return new Host { run = Run.Begin(DifficultyIndex.Normal) };
+        }
+
+        // The first MinatoBody on the player's team is the player's own.
+        public CharacterBody Spawn(string bodyName, Vector3 feet, TeamIndex team)
+        {
+            bool own = !player && bodyName == "MinatoBody" && team == TeamIndex.Player;
+            CharacterBody body = run.Spawn(bodyName, feet, team, own);
+            if (own) player = body;
+            return body;
+        }
+
+        // One frame, with the player looking at the aimed point and pushing the move input.
+        public void Step()
+        {
+            if (player && player.inputBank)
+            {
+                if (aimPoint.HasValue) player.inputBank.aimDirection = aimPoint.Value - player.inputBank.aimOrigin;
+                player.inputBank.moveVector = move;
+            }
+            Engine.Step();
+        }
+
+        public void Wait(float seconds)
+        {
+            for (int i = Mathf.RoundToInt(seconds * 60f); i > 0; i--) Step();
+        }
+
+        public InputBankTest.ButtonState Button(string name) => ButtonRef(name);
+
+        public void SetButton(string name, bool down)
+        {
+            ButtonRef(name).down = down;
+        }
+
+        private ref InputBankTest.ButtonState ButtonRef(string name)
+        {
+            InputBankTest bank = player.inputBank;
+            switch (name)
+            {
+                case "primary": return ref bank.skill1;
+                case "secondary": return ref bank.skill2;
+                case "utility": return ref bank.skill3;
+                case "special": return ref bank.skill4;
+                case "jump": return ref bank.jump;
+                case "sprint": return ref bank.sprint;
+                default: throw new ArgumentException("no button " + name);
+            }
+        }
+
+        public void Press(string name)
+        {
+            SetButton(name, true);
+            Step();
+            SetButton(name, false);
+        }
+
+        public static GameObject Box(Vector3 center, Vector3 size)
+        {
+            var box = new GameObject("Box") { layer = LayerIndex.world.intVal };
+            box.transform.position = center;
+            box.AddComponent<BoxCollider>().size = size;
+            return box;
+        }
+    }
+}
