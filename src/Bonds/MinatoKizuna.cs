@@ -87,6 +87,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             Stage.onServerStageBegin += stage => ownFormulas.Clear();
             // Seals are the victim's mark stacks, or 0 while the mark buff is not loaded.
             Kizuna.RegisterCount("Minato.Seals", body => (bool)(Object)MinatoBuffs.markBuff ? body.GetBuffCount(MinatoBuffs.markBuff) : 0);
+            MinatoGift.Init();
         }
 
         /// <summary>
