@@ -79,6 +79,10 @@ namespace MinatoHost
                 case "key": Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), a[1])); break;
                 case "wait": host.Wait(F(a[1])); break;
                 case "box": Host.Box(V(a, 1), V(a, 4)); break;
+                case "bond":
+                    if (!KizunaMod.Kizuna.StartBond(a[1], host.player, a[2])) Engine.Log("bond: no " + a[1] + " with a living " + a[2] + " and an enemy");
+                    break;
+                case "raise": KizunaMod.Kizuna.RaiseBy(a[1], a[2], a.Length > 3 ? F(a[3]) : 1f); break;
                 case "gameover":
                     host.run.selectedDifficulty = Difficulty(a[1]);
                     host.run.BeginGameOver(RoR2Content.GameEndings.MainEnding);
@@ -104,7 +108,7 @@ namespace MinatoHost
                     .Select(i => BuffCatalog.GetBuffDef((BuffIndex)i))
                     .Where(def => body.GetBuffCount(def) > 0)
                     .Select(def => def.name + (body.GetBuffCount(def) > 1 ? " x" + body.GetBuffCount(def) : "")));
-                Engine.Log($"{body.name} [{body.teamComponent.teamIndex}] at {body.footPosition}: health {health.health:0.0}/{health.fullCombinedHealth:0}"
+                Engine.Log($"{body.name.Replace("(Clone)", "")} [{body.teamComponent.teamIndex}] at {body.footPosition}: health {health.health:0.0}/{health.fullCombinedHealth:0}"
                     + (health.barrier > 0f ? $" + barrier {health.barrier:0.0}" : "") + (buffs.Length > 0 ? "; buffs " + buffs : ""));
                 foreach (EntityStateMachine machine in body.GetComponents<EntityStateMachine>())
                 {
