@@ -18,6 +18,10 @@ namespace MinatoMod.Tests
         public const KeyCode FormKey = KeyCode.F;
         private static Host host;
         private static StringWriter log;
+        // What the plugin and content loading printed.
+        public static string BootLog;
+        // What the server dealt during the current test.
+        public static readonly List<DamageReport> Hits = new List<DamageReport>();
 
         public static Host Start()
         {
@@ -26,9 +30,13 @@ namespace MinatoMod.Tests
                 string config = Path.Combine(Path.GetTempPath(), "minato-tests-" + System.Environment.ProcessId);
                 Directory.CreateDirectory(config);
                 File.WriteAllText(Path.Combine(config, "com.MinatoMod.Minato.cfg"), "[Nine-Tails Chakra Mode]\nForm key = F\n");
-                Engine.Out = TextWriter.Null;
+                Engine.Out = log = new StringWriter();
                 host = Host.Boot(config);
+                BootLog = log.ToString();
+                GlobalEventManager.onServerDamageDealt += Hits.Add;
             }
+            Hits.Clear();
+            UnityEngine.Random.InitState(1);
             Engine.ClearScene();
             host.player = null;
             host.aimPoint = null;
@@ -38,7 +46,7 @@ namespace MinatoMod.Tests
             return host;
         }
 
-        public static IEnumerable<string> Lines => log.ToString().Split('\n').Select(l => l.Length > 10 ? l.Substring(10).TrimEnd() : l);
+        public static IEnumerable<string> Lines => log.ToString().Split('\n').Select(l => l.StartsWith("[") ? l.Substring(10).TrimEnd() : l.TrimEnd());
 
         public static bool Logged(string text) => Lines.Any(l => l.Contains(text));
 
@@ -51,6 +59,21 @@ namespace MinatoMod.Tests
             h.aimPoint = new Vector3(0f, 1f, distance);
             h.Wait(4f);
             return (h, minato, enemy);
+        }
+
+        // Other base health and damage, at full health: a sprint toggle refreshes the stats.
+        public static void Restat(CharacterBody body, float maxHealth, float damage)
+        {
+            body.baseMaxHealth = maxHealth;
+            body.baseDamage = damage;
+            body.isSprinting = !body.isSprinting;
+            body.healthComponent.health = maxHealth;
+        }
+
+        // Hiraishin seals on a body, 8 s each, as Minato's hits write them.
+        public static void Seal(CharacterBody body, int seals)
+        {
+            for (int i = 0; i < seals; i++) body.AddTimedBuff(Survivors.Minato.MinatoBuffs.markBuff, 8f);
         }
     }
 }

@@ -59,6 +59,9 @@ namespace KizunaMod
         public static bool Check(string name, CharacterBody body) =>
             services.TryGetValue(name, out var check) && ((Func<CharacterBody, bool>)check)(body);
 
+        public static int Count(string name, CharacterBody body) =>
+            services.TryGetValue(name, out var count) ? ((Func<CharacterBody, int>)count)(body) : 0;
+
         public static IEnumerable<Vector3> Places(string name, CharacterBody body) =>
             services.TryGetValue(name, out var places) ? ((Func<CharacterBody, List<Vector3>>)places)(body) : Enumerable.Empty<Vector3>();
 

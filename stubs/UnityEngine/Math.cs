@@ -58,7 +58,9 @@ public partial struct Vector3
         t = Mathf.Clamp01(t);
         float ma = a.magnitude, mb = b.magnitude;
         Vector3 axis = Cross(a, b);
-        if (ma < 1e-5f || mb < 1e-5f || axis.sqrMagnitude < 1e-12f) return Lerp(a, b, t);
+        if (ma < 1e-5f || mb < 1e-5f || (axis.sqrMagnitude <= 1e-10f && Dot(a, b) > 0f)) return Lerp(a, b, t);
+        // Opposite vectors turn about any axis square to them, as in Unity.
+        if (axis.sqrMagnitude <= 1e-10f) axis = Cross(a, Mathf.Abs(a.y) < 0.9f * ma ? Vector3.up : Vector3.right);
         return Quaternion.AngleAxis(Angle(a, b) * t, axis) * (a / ma) * Mathf.Lerp(ma, mb, t);
     }
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);

@@ -35,6 +35,7 @@ public partial class Object
     {
         if (obj) Engine.doomed.Add((obj, Time.time + t));
     }
+    public static T[] FindObjectsOfType<T>() where T : Object => Engine.behaviours.Where(c => c && c.gameObject.activeInHierarchy).OfType<T>().ToArray();
     public static void DestroyImmediate(Object obj) => Engine.Kill(obj);
     public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.Kill(obj);
     public static void DontDestroyOnLoad(Object target)

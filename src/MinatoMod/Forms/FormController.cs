@@ -125,7 +125,8 @@ namespace MinatoMod.Forms
         private void Update()
         {
             FormDefinition definition = DefinitionOf(body);
-            if (definition == null || !body.hasEffectiveAuthority || !definition.key.Value.IsDown()) return;
+            // The key is the local player's: a body the AI drives never reads it.
+            if (definition == null || !body.hasEffectiveAuthority || !body.isPlayerControlled || !definition.key.Value.IsDown()) return;
             // The same test the HUD shows as ready.
             if (body.HasBuff(definition.formBuff)) Request(definition.exitState());
             else if (body.GetBuffCount(definition.gaugeBuff) >= definition.enterThreshold) Request(definition.enterState());
