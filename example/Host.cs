@@ -39,6 +39,20 @@ namespace MinatoHost
             return body;
         }
 
+        // A clone of the living partner of that name, on its team. The partner's own mod marks its
+        // clones for the bonds; that mod isn't here, so the host marks them as it would.
+        public CharacterBody SpawnClone(string partnerName, Vector3 feet)
+        {
+            CharacterBody partner = CharacterBody.readOnlyInstancesList.First(b => b.name.StartsWith(partnerName) && b.healthComponent.alive);
+            CharacterBody clone = run.Spawn(partnerName, feet, partner.teamComponent.teamIndex, false);
+            clone.master.minionOwnership.ownerMaster = partner.master;
+            if (clones.Count == 0) KizunaMod.Kizuna.RegisterCheck(partnerName.Replace("Body", "") + ".Clone", clones.Contains);
+            clones.Add(clone);
+            return clone;
+        }
+
+        private readonly System.Collections.Generic.List<CharacterBody> clones = new System.Collections.Generic.List<CharacterBody>();
+
         // One frame, with the player looking at the aimed point and pushing the move input.
         public void Step()
         {

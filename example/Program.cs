@@ -67,6 +67,7 @@ namespace MinatoHost
         {
             switch (a[0])
             {
+                case "spawn" when a.Length > 5 && a[5] == "clone": host.SpawnClone(a[1], V(a, 2)); break;
                 case "spawn":
                     bool onPlayers = a.Length > 5 ? a[5] == "player" : a[1] == "MinatoBody" && !host.player;
                     host.Spawn(a[1], V(a, 2), onPlayers ? TeamIndex.Player : TeamIndex.Monster);
