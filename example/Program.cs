@@ -51,6 +51,7 @@ namespace MinatoHost
                     SkillDef def = skill.skillFamily.variants[0].skillDef;
                     Console.WriteLine($"  skill: {Language.GetString(def.skillNameToken)} ({def.activationState.stateType.Name} on {def.activationStateMachineName})");
                 }
+                Console.WriteLine($"  form key: {MinatoMod.Survivors.Minato.KyuubiMode.KyuubiContent.key.Value} (from {BepInEx.Paths.ConfigPath}/{MinatoMod.MinatoPlugin.MODUID}.cfg)");
                 ModelSkinController skins = body.GetComponent<ModelLocator>().modelTransform.GetComponent<ModelSkinController>();
                 foreach (SkinDef skin in skins.skins)
                 {

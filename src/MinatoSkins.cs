@@ -35,6 +35,14 @@ namespace MinatoMod.Survivors.Minato
             Sprite masteryIcon = Skins.CreateSkinIcon(new Color(1f, 0.85f, 0.35f), Color.white, new Color(1f, 0.85f, 0.35f), new Color(0.2f, 0.3f, 0.6f));
             string suitToken = prefix + "SKIN_SUIT_NAME";
             Sprite suitIcon = Skins.CreateSkinIcon(new Color(0.25f, 0.25f, 0.3f), Color.white, new Color(0.25f, 0.25f, 0.3f), new Color(0.6f, 0.1f, 0.1f));
+            // The unlockable skins are named as their achievements name them.
+            Modules.Language.Add(masteryToken, "Mastery");
+            Modules.Language.Add(suitToken, "Suit");
+            foreach (string language in new[] { "es-419", "es-ES" })
+            {
+                Modules.Language.Add(masteryToken, "Maestría", language);
+                Modules.Language.Add(suitToken, "Traje", language);
+            }
 
             SkinDef[] skins =
             {
