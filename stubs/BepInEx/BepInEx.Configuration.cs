@@ -62,9 +62,7 @@ public sealed partial class ConfigEntry<T>
     {
         this.file = file;
         value = defaultValue;
-        DefaultValue = defaultValue;
     }
-    public object DefaultValue { get; }
     // Setting the value saves the file.
     public T Value
     {
@@ -92,5 +90,4 @@ public partial struct KeyboardShortcut
     }
     // The main key went down this frame while every modifier is held.
     public bool IsDown() => MainKey != KeyCode.None && Input.GetKeyDown(MainKey) && Modifiers.All(Input.GetKey);
-    public bool IsPressed() => MainKey != KeyCode.None && Input.GetKey(MainKey) && Modifiers.All(Input.GetKey);
 }

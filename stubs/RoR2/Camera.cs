@@ -21,9 +21,6 @@ namespace RoR2
 
     public partial interface ICameraStateProvider
     {
-        bool IsHudAllowed(CameraRigController cameraRigController);
-        bool IsUserControlAllowed(CameraRigController cameraRigController);
-        bool IsUserLookAllowed(CameraRigController cameraRigController);
         void GetCameraState(CameraRigController cameraRigController, ref CameraState cameraState);
     }
 

@@ -4,15 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using RoR2.Audio;
 using RoR2.ContentManagement;
-using RoR2.Skills;
 using UnityEngine;
 
 namespace RoR2
 {
     public enum BodyIndex : int { None = -1 }
-    public enum EffectIndex : int { Invalid = -1 }
-    public enum EntityStateIndex : int { Invalid = -1 }
-    public enum UnlockableIndex : int { None = -1 }
 
     static partial class Catalogs
     {
@@ -22,16 +18,11 @@ namespace RoR2
             for (int i = 0; i < BodyCatalog.bodies.Count; i++) BodyCatalog.bodies[i].GetComponent<CharacterBody>().bodyIndex = (BodyIndex)i;
             MasterCatalog.masters = packs.SelectMany(p => p.masterPrefabs).ToList();
             SurvivorCatalog.allSurvivorDefs = packs.SelectMany(p => p.survivorDefs).ToArray();
-            SkillCatalog.allSkillDefs = packs.SelectMany(p => p.skillDefs).ToArray();
-            ProjectileCatalog.projectiles = packs.SelectMany(p => p.projectilePrefabs).ToList();
-            EffectCatalog.effects = packs.SelectMany(p => p.effectDefs).ToList();
-            EntityStateCatalog.states = packs.SelectMany(p => p.entityStateTypes).ToList();
 
             BuffCatalog.buffDefs = new[] { RoR2Content.Buffs.HiddenInvincibility }.Concat(packs.SelectMany(p => p.buffDefs)).ToArray();
             for (int i = 0; i < BuffCatalog.buffDefs.Length; i++) BuffCatalog.buffDefs[i].buffIndex = (BuffIndex)i;
 
             UnlockableCatalog.unlockables = packs.SelectMany(p => p.unlockableDefs).ToArray();
-            for (int i = 0; i < UnlockableCatalog.unlockables.Length; i++) UnlockableCatalog.unlockables[i].index = (UnlockableIndex)i;
 
             NetworkSoundEventCatalog.defs = packs.SelectMany(p => p.networkSoundEventDefs).ToArray();
             for (int i = 0; i < NetworkSoundEventCatalog.defs.Length; i++) NetworkSoundEventCatalog.defs[i].index = (NetworkSoundEventIndex)i;
@@ -41,7 +32,6 @@ namespace RoR2
     public static partial class BodyCatalog
     {
         internal static List<GameObject> bodies = new List<GameObject>();
-        public static int bodyCount => bodies.Count;
         public static BodyIndex FindBodyIndex(string bodyName) => (BodyIndex)bodies.FindIndex(b => b.name == bodyName);
         public static GameObject GetBodyPrefab(BodyIndex bodyIndex) => bodyIndex >= 0 && (int)bodyIndex < bodies.Count ? bodies[(int)bodyIndex] : null;
 
@@ -66,29 +56,6 @@ namespace RoR2
     public static partial class SurvivorCatalog
     {
         public static SurvivorDef[] allSurvivorDefs { get; internal set; } = new SurvivorDef[0];
-    }
-
-    public static partial class SkillCatalog
-    {
-        public static SkillDef[] allSkillDefs { get; internal set; } = new SkillDef[0];
-    }
-
-    public static partial class ProjectileCatalog
-    {
-        internal static List<GameObject> projectiles = new List<GameObject>();
-        public static int GetProjectileIndex(GameObject projectilePrefab) => projectiles.IndexOf(projectilePrefab);
-    }
-
-    public static partial class EffectCatalog
-    {
-        internal static List<EffectDef> effects = new List<EffectDef>();
-        public static EffectIndex FindEffectIndexFromPrefab(GameObject effectPrefab) => (EffectIndex)effects.FindIndex(e => e.prefab == effectPrefab);
-    }
-
-    public static partial class EntityStateCatalog
-    {
-        internal static List<Type> states = new List<Type>();
-        public static EntityStateIndex GetStateIndex(Type entityStateType) => (EntityStateIndex)states.IndexOf(entityStateType);
     }
 
     public static partial class BuffCatalog

@@ -112,21 +112,13 @@ namespace RoR2
         public float amplitude, frequency, cycleOffset;
     }
 
-    // Holds its shake for the duration; the camera's reading of it is presentation.
+    // A shake at a point for its duration; the camera's reading of it is presentation, so nothing is kept.
     public partial class ShakeEmitter : MonoBehaviour
     {
-        public Wave wave;
-        public float duration, radius;
-        public bool amplitudeTimeDecay;
-
         public static ShakeEmitter CreateSimpleShakeEmitter(Vector3 position, Wave wave, float duration, float radius, bool amplitudeFalloff)
         {
             ShakeEmitter emitter = new GameObject("ShakeEmitter").AddComponent<ShakeEmitter>();
             emitter.transform.position = position;
-            emitter.wave = wave;
-            emitter.duration = duration;
-            emitter.radius = radius;
-            emitter.amplitudeTimeDecay = amplitudeFalloff;
             Destroy(emitter.gameObject, duration);
             return emitter;
         }

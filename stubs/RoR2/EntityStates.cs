@@ -20,7 +20,6 @@ namespace RoR2
         internal CharacterDirection direction;
         internal InputBankTest inputBank;
         internal SkillLocator skillLocator;
-        internal HealthComponent health;
         internal ModelLocator modelLocator;
 
         void Awake()
@@ -30,7 +29,6 @@ namespace RoR2
             direction = GetComponent<CharacterDirection>();
             inputBank = GetComponent<InputBankTest>();
             skillLocator = GetComponent<SkillLocator>();
-            health = GetComponent<HealthComponent>();
             modelLocator = GetComponent<ModelLocator>();
         }
 
@@ -131,7 +129,6 @@ namespace EntityStates
         public CharacterDirection characterDirection => outer.direction;
         public InputBankTest inputBank => outer.inputBank;
         public SkillLocator skillLocator => outer.skillLocator;
-        public HealthComponent healthComponent => outer.health;
         public ModelLocator modelLocator => outer.modelLocator;
 
         public virtual void OnEnter()

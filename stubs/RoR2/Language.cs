@@ -10,9 +10,6 @@ namespace RoR2
 
         public static string currentLanguageName { get; private set; } = "en";
 
-        // Host: the language the player picked.
-        public static void SetCurrentLanguage(string language) => currentLanguageName = language;
-
         public static Language GetOrCreateLanguage(string languageName)
         {
             if (!languages.TryGetValue(languageName, out var language)) languages[languageName] = language = new Language();

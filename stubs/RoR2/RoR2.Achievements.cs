@@ -28,15 +28,13 @@ namespace RoR2
         public string cachedName;
         public string nameToken;
         public Sprite achievementIcon;
-        public UnlockableIndex index = UnlockableIndex.None;
     }
 
     // The local user's profile: what it has unlocked and achieved.
     public partial class UserProfile
     {
         public static readonly UserProfile local = new UserProfile();
-        internal readonly HashSet<string> unlockables = new HashSet<string>(), achievements = new HashSet<string>();
-        public bool HasUnlockable(UnlockableDef unlockableDef) => unlockableDef && unlockables.Contains(unlockableDef.cachedName);
+        internal readonly HashSet<string> achievements = new HashSet<string>();
         public bool HasAchievement(string achievementName) => achievements.Contains(achievementName);
     }
 
@@ -119,7 +117,6 @@ namespace RoR2.Achievements
         public void Grant()
         {
             if (!UserProfile.local.achievements.Add(attribute.identifier)) return;
-            UserProfile.local.unlockables.Add(attribute.unlockableRewardIdentifier);
             Engine.Log($"unlocked: {attribute.unlockableRewardIdentifier} ({attribute.identifier})");
         }
     }

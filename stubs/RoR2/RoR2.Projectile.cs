@@ -53,7 +53,6 @@ namespace RoR2.Projectile
             {
                 damage.damage = fireProjectileInfo.damage;
                 damage.crit = fireProjectileInfo.crit;
-                damage.force = fireProjectileInfo.force;
             }
             Engine.Log($"projectile: {fireProjectileInfo.projectilePrefab.name} from {Util.Name(fireProjectileInfo.owner)}");
         }
@@ -71,7 +70,7 @@ namespace RoR2.Projectile
 
     public partial class ProjectileDamage : MonoBehaviour
     {
-        public float damage, force;
+        public float damage;
         public bool crit;
         public DamageTypeCombo damageType;
     }

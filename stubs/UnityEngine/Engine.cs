@@ -38,11 +38,6 @@ public static partial class Engine
         }
     }
 
-    public static void Run(float seconds)
-    {
-        for (int n = Mathf.RoundToInt(seconds / Time.fixedDeltaTime); n > 0; n--) Step();
-    }
-
     // Destroys every scene root object not marked DontDestroyOnLoad.
     public static void ClearScene()
     {

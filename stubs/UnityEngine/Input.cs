@@ -5,10 +5,9 @@ namespace UnityEngine;
 
 public static partial class Input
 {
-    static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), tapped = new HashSet<KeyCode>();
+    static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), tapped = new HashSet<KeyCode>();
     public static bool GetKey(KeyCode key) => held.Contains(key);
     public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-    public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
     // Down for the next frame, released after it.
     public static void Press(KeyCode key)
@@ -22,13 +21,12 @@ public static partial class Input
     }
     public static void Release(KeyCode key)
     {
-        if (held.Remove(key)) up.Add(key);
+        held.Remove(key);
     }
 
     internal static void EndFrame()
     {
         down.Clear();
-        up.Clear();
         foreach (KeyCode key in tapped) Release(key);
         tapped.Clear();
     }

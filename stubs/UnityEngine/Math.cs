@@ -292,13 +292,6 @@ public partial class AnimationCurve
 {
     public Keyframe[] keys;
     public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-    // Keys made from a time and value have flat tangents: the curve eases between them.
-    public float Evaluate(float time)
-    {
-        int i = Array.FindIndex(keys, k => k.time >= time);
-        if (i <= 0) return i == 0 ? keys[0].value : keys[keys.Length - 1].value;
-        return Mathf.SmoothStep(keys[i - 1].value, keys[i].value, Mathf.InverseLerp(keys[i - 1].time, keys[i].time, time));
-    }
 }
 
 public partial struct LayerMask

@@ -34,7 +34,6 @@ public static partial class Physics
     }
 
     public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction q) => Touching(position, position, radius, layerMask, q).ToArray();
-    public static bool CheckSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction q) => Touching(position, position, radius, layerMask, q).Any();
     public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask, QueryTriggerInteraction q) => Touching(start, end, radius, layerMask, q).Any();
     public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask, QueryTriggerInteraction q)
     {

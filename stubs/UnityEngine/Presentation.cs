@@ -63,12 +63,6 @@ public partial class Material : Object
     Dictionary<int, object> values = new Dictionary<int, object>();
     HashSet<string> keywords = new HashSet<string>();
     Material() { }
-    public Material(Material source)
-    {
-        name = source.name;
-        values = new Dictionary<int, object>(source.values);
-        keywords = new HashSet<string>(source.keywords);
-    }
     public Texture mainTexture
     {
         get => values.TryGetValue(Shader.PropertyToID("_MainTex"), out object v) ? (Texture)v : null;
@@ -152,10 +146,7 @@ public enum TextureWrapMode : int { Clamp = 1 }
 
 public sealed partial class Sprite : Object
 {
-    Texture2D texture;
-    Rect rect;
-    Vector2 pivot;
-    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
 }
 
 public sealed partial class Light : Behaviour
@@ -224,9 +215,7 @@ public sealed partial class Animator : Behaviour
     public int GetLayerIndex(string layerName) => Array.IndexOf(layers, layerName);
     public bool HasState(int layerIndex, int stateID) => layerIndex >= 0 && layerIndex < layers.Length;
     public void Play(string stateName, int layer, float normalizedTime) => playing[Math.Max(layer, 0)] = stateName;
-    public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer) => Play(stateName, layer, 0f);
     public void SetFloat(string name, float value) => floats[name] = value;
-    public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
     // Unity's hash: CRC-32 of the name.
     public static int StringToHash(string name)
     {

@@ -15,8 +15,6 @@ public partial class Transform : Component, IEnumerable
 
     public Transform parent { get => above; set => SetParent(value, true); }
     public Transform root => above is null ? this : above.root;
-    public int childCount => children.Count;
-    public Transform GetChild(int index) => children[index];
     public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
     public Vector3 localPosition { get => lp; set => lp = value; }
@@ -34,8 +32,6 @@ public partial class Transform : Component, IEnumerable
     }
     public Vector3 lossyScale => above is null ? ls : Vector3.Scale(above.lossyScale, ls);
     public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-    public Vector3 up => rotation * Vector3.up;
-    public Vector3 right => rotation * Vector3.right;
 
     public Vector3 TransformPoint(Vector3 position)
     {
@@ -47,7 +43,6 @@ public partial class Transform : Component, IEnumerable
         Vector3 v = Quaternion.Inverse(lr) * ((above is null ? position : above.InverseTransformPoint(position)) - lp);
         return new Vector3(v.x / ls.x, v.y / ls.y, v.z / ls.z);
     }
-    public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
     public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
     // A direct child by name, or a path of names joined by '/'.
@@ -79,7 +74,6 @@ public partial class Transform : Component, IEnumerable
         this.position = position;
         this.rotation = rotation;
     }
-    public void SetParent(Transform parent) => SetParent(parent, true);
     public void SetParent(Transform parent, bool worldPositionStays)
     {
         Vector3 p = position, s = lossyScale;

@@ -9,24 +9,16 @@ public static partial class NetworkServer
     public static bool active => true;
 }
 
-public partial class NetworkClient
-{
-    public static bool active => true;
-}
-
 public partial class NetworkBehaviour : MonoBehaviour
 {
-    public bool isServer => true;
-    public bool hasAuthority => true;
     public bool isLocalPlayer => true;
 }
 
 public partial class NetworkWriter
 {
-    readonly MemoryStream stream = new MemoryStream();
+    internal readonly MemoryStream stream = new MemoryStream();
     readonly BinaryWriter w;
     public NetworkWriter() { w = new BinaryWriter(stream); }
-    public byte[] ToArray() => stream.ToArray();
     public void Write(int value) => w.Write(value);
     public void Write(bool value) => w.Write(value);
     public void Write(byte value) => w.Write(value);
@@ -43,8 +35,7 @@ public partial class NetworkWriter
 public partial class NetworkReader
 {
     readonly BinaryReader r;
-    public NetworkReader(byte[] buffer) { r = new BinaryReader(new MemoryStream(buffer)); }
-    public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
+    public NetworkReader(NetworkWriter writer) { r = new BinaryReader(new MemoryStream(writer.stream.ToArray())); }
     public int ReadInt32() => r.ReadInt32();
     public bool ReadBoolean() => r.ReadBoolean();
     public byte ReadByte() => r.ReadByte();
