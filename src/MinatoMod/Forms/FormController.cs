@@ -75,11 +75,19 @@ namespace MinatoMod.Forms
             FormDefinition definition = DefinitionOf(body);
             if (definition == null) return;
             body.AddBuff(definition.formBuff);
-            SkillLocator skills = body.skillLocator;
-            skills.primary.SetSkillOverride(definition, definition.primary, GenericSkill.SkillOverridePriority.Upgrade);
-            skills.secondary.SetSkillOverride(definition, definition.secondary, GenericSkill.SkillOverridePriority.Upgrade);
-            skills.utility.SetSkillOverride(definition, definition.utility, GenericSkill.SkillOverridePriority.Upgrade);
-            skills.special.SetSkillOverride(definition, definition.special, GenericSkill.SkillOverridePriority.Upgrade);
+            Override(body.skillLocator, definition, true);
+        }
+
+        // The form's skills over the four slots, or taken off them.
+        private static void Override(SkillLocator skills, FormDefinition definition, bool set)
+        {
+            var slots = new[] { (skills.primary, definition.primary), (skills.secondary, definition.secondary),
+                                (skills.utility, definition.utility), (skills.special, definition.special) };
+            foreach (var (slot, skill) in slots)
+            {
+                if (set) slot.SetSkillOverride(definition, skill, GenericSkill.SkillOverridePriority.Upgrade);
+                else slot.UnsetSkillOverride(definition, skill, GenericSkill.SkillOverridePriority.Upgrade);
+            }
         }
 
         public static void ServerExit(CharacterBody body)
@@ -87,11 +95,7 @@ namespace MinatoMod.Forms
             FormDefinition definition = DefinitionOf(body);
             if (definition == null) return;
             body.RemoveBuff(definition.formBuff);
-            SkillLocator skills = body.skillLocator;
-            skills.primary.UnsetSkillOverride(definition, definition.primary, GenericSkill.SkillOverridePriority.Upgrade);
-            skills.secondary.UnsetSkillOverride(definition, definition.secondary, GenericSkill.SkillOverridePriority.Upgrade);
-            skills.utility.UnsetSkillOverride(definition, definition.utility, GenericSkill.SkillOverridePriority.Upgrade);
-            skills.special.UnsetSkillOverride(definition, definition.special, GenericSkill.SkillOverridePriority.Upgrade);
+            Override(body.skillLocator, definition, false);
 
             // The exit callback reads the gauge as the form left it; what is left
             // over is then spent through the leftover callback.
