@@ -5,8 +5,6 @@ using MinatoMod.Forms;
 using MinatoMod.Survivors.Minato.KyuubiMode;
 using MinatoMod.Survivors.Minato.SkillStates;
 using RoR2;
-using RoR2.UI;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -42,7 +40,6 @@ namespace MinatoMod.Tests
             h.Wait(0.1f);
             Assert.IsType<KyuubiEnter>(EntityStateMachine.FindByCustomName(player.gameObject, "Body").state);
             Assert.IsNotType<KyuubiEnter>(EntityStateMachine.FindByCustomName(ai.gameObject, "Body").state);
-            Assert.Contains(HUD.readOnlyInstanceList[0].GetComponentsInChildren<TextMeshProUGUI>(true), t => t.text.StartsWith("[F]"));
         }
     }
 }

@@ -122,7 +122,8 @@ namespace MinatoMod.Tests
             Assert.Equal(76f, ally.healthComponent.health);
             Assert.True(Vector3.Distance(Kizuna.Places("Minato.Kunai", minato).Single(), ally.footPosition) < 0.5f);
             Assert.True(ally.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
-            h.Wait(3.5f);
+            // Untouchable for the half second it takes to move, no longer.
+            h.Wait(0.6f);
             ally.healthComponent.TakeDamage(new DamageInfo { damage = 25f, attacker = enemy.gameObject });
             Assert.Equal(51f, ally.healthComponent.health);
         }

@@ -82,6 +82,7 @@ namespace MinatoMod.Tests
             h.Step();
             Assert.IsType<EntityStates.Commando.DeathState>(EntityStateMachine.FindByCustomName(minato.gameObject, "Body").state);
             Assert.NotNull(minato.modelLocator.modelTransform.GetComponent<RagdollController>());
+            Assert.Contains(Game.Lines, l => l.StartsWith("ragdoll begins: mdlMinato") && l.EndsWith("has no bones to go limp"));
         }
 
         [Fact]

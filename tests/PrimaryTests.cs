@@ -25,6 +25,8 @@ namespace MinatoMod.Tests
             Assert.Equal(new[] { 18, 6.48, 6.48, 11.52, 11.52, 21.6, 21.6 }, Game.Hits.Select(r => Math.Round(r.damageDealt, 2)));
             Assert.Equal(new[] { false, false, false, false, false, true, true }, Game.Hits.Select(r => MinatoDamage.IsMark(r.damageInfo)));
             Assert.Equal(new Vector3(0f, 0f, 700f), Game.Hits.Last().damageInfo.force);
+            // Each swing kicks the camera.
+            Assert.Equal(4, Game.Lines.Count(l => l.StartsWith("camera: recoil")));
         }
 
         [Fact]

@@ -7,7 +7,7 @@ namespace MinatoMod.Tests
     public class RegistrationTests
     {
         [Fact]
-        public void PluginRegistersMinatoWithHisStatsSkillsAndSkins()
+        public void PluginRegistersMinatoWithHisStatsSkillsAndMonsterMaster()
         {
             Game.Start();
             SurvivorDef survivor = SurvivorCatalog.allSurvivorDefs.Single();

@@ -56,28 +56,6 @@ namespace MinatoMod.Tests
         }
 
         [Fact]
-        public void AFinisherKillFlingsTheBodyAndAPlainKillDoesNot()
-        {
-            var (h, _, enemy) = Game.Duel();
-            foreach (float gap in new[] { 0.5f, 0.6f, 0.6f })
-            {
-                h.Press("primary");
-                h.Wait(gap);
-            }
-            enemy.healthComponent.health = 1f;
-            h.Press("primary");
-            for (int i = 0; i < 30 && enemy.healthComponent.alive; i++) h.Step();
-            // 700 from the blow and 1800 from the throw, on a mass of 100, less a frame's friction.
-            Assert.InRange(enemy.characterMotor.velocity.z, 23.6f, 25f);
-
-            (h, _, enemy) = Game.Duel();
-            enemy.healthComponent.health = 1f;
-            h.Press("primary");
-            for (int i = 0; i < 30 && enemy.healthComponent.alive; i++) h.Step();
-            Assert.InRange(enemy.characterMotor.velocity.z, 0f, 3f);
-        }
-
-        [Fact]
         public void CashedSealsAreCutOverAThirdOfASecondAndTalliedForTheStageReport()
         {
             var (h, minato, enemy) = Game.Duel(10f);

@@ -6,11 +6,17 @@ using UnityEngine;
 namespace MinatoMod.Survivors.Minato.Bonds
 {
     // Minato's half of the Double Rasengan bond: he throws two kunai, forms the Rasengan, vanishes,
-    // reappears at a kunai and charges into the target.
+    // reappears at a kunai and charges into the target. Its steps:
+    //   throw    he throws a kunai to each side of the target
+    //   form     he forms the sphere
+    //   vanish   he vanishes
+    //   appear   he reappears at the near kunai and charges toward the clash point
+    //   clash    the sphere grows at the target
+    //   burst    it bursts in a stunning blast
     public class DoubleRasenganMinato : MinatoKizunaPart
     {
-        private const float throwRelease = 0.15f;
-        private const float launchForce = 3000f;
+        private const float throwRelease = 0.15f;   // kunai land just behind the throw-animation release
+        private const float launchForce = 3000f;    // upward push on what the blast hits
         private bool thrown;
         private bool charging;
         private Vector3 clashPoint;
@@ -49,6 +55,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             if (!thrown && fixedAge >= combo["throw"] + throwRelease)
             {
                 thrown = true;
+                // The kunai land with the throw animation's release.
                 Plant(Frame(combo["kunaiSide"]), combo["kunaiFlight"]);
                 // The second kunai lands a little after the first, on the other side.
                 Plant(Frame(-combo["kunaiSide"]), combo["kunaiFlight"] * 1.1f);

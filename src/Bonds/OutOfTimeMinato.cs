@@ -40,11 +40,14 @@ namespace MinatoMod.Survivors.Minato.Bonds
             Hold();
 
             if (Passed("kunai")) PlayThrow(throwRelease);
+            // Release lags the kunai mark by throwRelease to match the throw animation.
             if (!thrown && fixedAge >= combo["kunai"] + throwRelease)
             {
                 thrown = true;
                 Plant(target, combo["kunaiFlight"]);
             }
+            // Loops so several rounds due within one frame all run. Round r starts at flash + r ×
+            // flashInterval.
             while (struck < rounds && fixedAge >= combo["flash"] + struck * combo["flashInterval"]) CutAt(struck++);
             if (Passed("away"))
                 FlashTo(Frame(combo["standSide"], -combo["standDistance"]), -forward, strike: false);
@@ -74,6 +77,9 @@ namespace MinatoMod.Survivors.Minato.Bonds
             Cut(marks[r], combo["echoRadius"], combo["echoDamage"]);
         }
 
+        /// <summary>
+        /// Only the authority fires the blast, but every client plays the flash and seal.
+        /// </summary>
         private void Burst()
         {
             if (isAuthority)

@@ -3,6 +3,10 @@ using UnityEngine;
 
 namespace MinatoMod.Survivors.Minato.Bonds
 {
+    /// <summary>
+    /// Rings the target with kunai, forms an orb, vanishes, dives onto the target from above,
+    /// flashes between the kunai for cuts, then blasts.
+    /// </summary>
     public class YinYangMinato : MinatoKizunaPart
     {
         const float throwRelease = 0.12f;

@@ -1,5 +1,5 @@
-using EntityStates;
 using BepInEx.Configuration;
+using EntityStates;
 using MinatoMod.Forms;
 using MinatoMod.Modules;
 using MinatoMod.Survivors.Minato;

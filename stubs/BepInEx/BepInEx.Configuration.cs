@@ -31,7 +31,7 @@ public partial class ConfigFile
     public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
     {
         if (bound.TryGetValue((section, key), out var old)) return (ConfigEntry<T>)old.entry;
-        ConfigEntry<T> entry = new ConfigEntry<T>(this, defaultValue);
+        ConfigEntry<T> entry = new ConfigEntry<T>(defaultValue);
         if (stored.TryGetValue((section, key), out string text)) entry.value = (T)Parse(text, typeof(T));
         bound[(section, key)] = (entry, $"## {description}\n# Default value: {Text(defaultValue)}\n", () => Text(entry.Value));
         Save();
@@ -56,23 +56,9 @@ public partial class ConfigFile
 
 public sealed partial class ConfigEntry<T>
 {
-    readonly ConfigFile file;
     internal T value;
-    internal ConfigEntry(ConfigFile file, T defaultValue)
-    {
-        this.file = file;
-        value = defaultValue;
-    }
-    // Setting the value saves the file.
-    public T Value
-    {
-        get => value;
-        set
-        {
-            this.value = value;
-            file.Save();
-        }
-    }
+    internal ConfigEntry(T defaultValue) { value = defaultValue; }
+    public T Value => value;
 }
 
 public partial struct KeyboardShortcut

@@ -106,11 +106,10 @@ namespace KizunaMod
             body.characterDirection.forward = Kizuna.Level(face, body.characterDirection.forward);
         }
 
-        // The gift: a moment the receiver cannot be hurt.
+        // The gift is the bond's sign between the two: the thread shows for that long; it grants nothing.
         public static void Give(CharacterBody giver, CharacterBody receiver, float duration)
         {
-            receiver.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, duration);
-            Kizuna.Thread(giver, receiver);
+            Engine.Log($"kizuna gift: {Kizuna.Kind(giver)} -> {Kizuna.Kind(receiver)}, the thread shown {duration:0.##} s");
         }
     }
 

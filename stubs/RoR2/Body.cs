@@ -286,10 +286,28 @@ namespace RoR2
         }
     }
 
+    // Sends its machines' states to the other players; with one player who hosts, it only holds them.
+    public partial class NetworkStateMachine : UnityEngine.Networking.NetworkBehaviour
+    {
+        public EntityStateMachine[] stateMachines = new EntityStateMachine[0];
+    }
+
     public partial class RagdollController : MonoBehaviour
     {
         public Transform[] bones;
         public MonoBehaviour[] componentsToDisableOnRagdoll;
+
+        // Physics moves the bones from now on, and the animation stops driving them.
+        public void BeginRagdoll(Vector3 force)
+        {
+            foreach (MonoBehaviour component in componentsToDisableOnRagdoll ?? new MonoBehaviour[0]) if (component) component.enabled = false;
+            foreach (Transform bone in bones ?? new Transform[0])
+            {
+                if (bone.GetComponent<Rigidbody>()) bone.GetComponent<Rigidbody>().isKinematic = false;
+                if (bone.GetComponent<Collider>()) bone.GetComponent<Collider>().enabled = true;
+            }
+            Engine.Log(bones != null && bones.Length > 0 ? $"ragdoll begins: {name} goes limp on {bones.Length} bones" : $"ragdoll begins: {name} has no bones to go limp");
+        }
     }
 
     public partial class AimAnimator : MonoBehaviour

@@ -50,6 +50,15 @@ namespace RoR2
             Engine.Log(newOverrideCam is Component c ? $"camera: {c.name} takes over" : $"camera: back behind the body over {lerpDuration:0.##} s");
         }
 
+        // A shot's or a swing's kick, in degrees; the view settles back behind the body the next frame.
+        internal void AddRecoil(float vertical, float horizontal)
+        {
+            var state = currentCameraState;
+            state.rotation = state.rotation * Quaternion.Euler(vertical, horizontal, 0f);
+            currentCameraState = state;
+            Engine.Log($"camera: recoil {vertical:0.##} vertical, {horizontal:0.##} horizontal");
+        }
+
         void OnEnable() => instances.Add(this);
         void OnDisable() => instances.Remove(this);
 

@@ -178,6 +178,15 @@ namespace EntityStates
             return locator ? locator.FindChild(childName) : null;
         }
 
+        // The camera that watches this body kicks by an amount in each range.
+        public void AddRecoil(float verticalMin, float verticalMax, float horizontalMin, float horizontalMax)
+        {
+            foreach (CameraRigController rig in CameraRigController.readOnlyInstancesList)
+            {
+                if (rig.target == gameObject) rig.AddRecoil(UnityEngine.Random.Range(verticalMin, verticalMax), UnityEngine.Random.Range(horizontalMin, horizontalMax));
+            }
+        }
+
         public void PlayAnimation(string layerName, string animationStateName)
         {
             Animator animator = GetModelAnimator();
@@ -325,6 +334,10 @@ namespace EntityStates
         {
             base.OnEnter();
             if (characterMotor) characterMotor.moveDirection = Vector3.zero;
+            // The body goes limp: the model's ragdoll, if it has one, takes over.
+            Transform model = GetModelTransform();
+            RagdollController ragdoll = model ? model.GetComponent<RagdollController>() : null;
+            if (ragdoll) ragdoll.BeginRagdoll(Vector3.zero);
         }
 
         public override void FixedUpdate()

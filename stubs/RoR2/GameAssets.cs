@@ -65,8 +65,8 @@ namespace RoR2
             death.deathStateMachine = bodyMachine;
             if (commando)
             {
-                death.deathState = new SerializableEntityStateType(typeof(EntityStates.Commando.DeathState));
                 death.idleStateMachine = new[] { Machine(bodyObject, "Weapon", typeof(Idle), typeof(Idle)) };
+                bodyObject.AddComponent<NetworkStateMachine>().stateMachines = new[] { bodyMachine, death.idleStateMachine[0] };
                 skills.primary = bodyObject.AddComponent<GenericSkill>();
                 skills.secondary = bodyObject.AddComponent<GenericSkill>();
                 skills.utility = bodyObject.AddComponent<GenericSkill>();

@@ -211,6 +211,8 @@ public sealed partial class Animator : Behaviour
     Dictionary<string, float> floats = new Dictionary<string, float>();
     string[] playing = new string[layers.Length];
     public AnimatorCullingMode cullingMode { get; set; }
+    // The playback speed, which the form's hit stop pauses: the value is only kept.
+    public float speed { get; set; } = 1f;
     public AnimatorControllerParameter[] parameters => floats.Keys.Select(k => new AnimatorControllerParameter { name = k }).ToArray();
     public int GetLayerIndex(string layerName) => Array.IndexOf(layers, layerName);
     public bool HasState(int layerIndex, int stateID) => layerIndex >= 0 && layerIndex < layers.Length;

@@ -36,6 +36,9 @@ namespace MinatoMod.Modules
                 deathBehavior.deathStateMachine = null;
                 deathBehavior.idleStateMachine = new EntityStateMachine[0];
             }
+
+            NetworkStateMachine networkMachine = bodyPrefab.GetComponent<NetworkStateMachine>();
+            if (networkMachine) networkMachine.stateMachines = new EntityStateMachine[0];
         }
 
         // The "Body" machine is the one that dies.
@@ -45,9 +48,9 @@ namespace MinatoMod.Modules
 
             CharacterDeathBehavior deathBehavior = bodyPrefab.GetComponent<CharacterDeathBehavior>();
             if (deathBehavior) deathBehavior.deathStateMachine = machine;
+            Synchronize(bodyPrefab, machine);
         }
 
-        // addToNetworkStateMachine has nothing to do here: the host runs every machine.
         internal static void AddEntityStateMachine(GameObject prefab, string machineName, Type mainStateType, Type initalStateType, bool addToHandler, bool addToNetworkStateMachine)
         {
             EntityStateMachine machine = AddMachine(prefab, machineName, mainStateType ?? typeof(Idle), initalStateType ?? typeof(Idle));
@@ -60,6 +63,18 @@ namespace MinatoMod.Modules
                 idle[idle.Length - 1] = machine;
                 deathBehavior.idleStateMachine = idle;
             }
+            if (addToNetworkStateMachine) Synchronize(prefab, machine);
+        }
+
+        // The body's NetworkStateMachine sends the machine's states to the other players.
+        private static void Synchronize(GameObject prefab, EntityStateMachine machine)
+        {
+            NetworkStateMachine networkMachine = prefab.GetComponent<NetworkStateMachine>();
+            if (!networkMachine) return;
+            EntityStateMachine[] synced = networkMachine.stateMachines;
+            Array.Resize(ref synced, synced.Length + 1);
+            synced[synced.Length - 1] = machine;
+            networkMachine.stateMachines = synced;
         }
 
         private static EntityStateMachine AddMachine(GameObject prefab, string machineName, Type mainStateType, Type initalStateType)

@@ -21,7 +21,7 @@ namespace MinatoMod.Modules
                 string resource = Array.Find(assembly.GetManifestResourceNames(), name => name.EndsWith(bankFile));
                 if (resource == null)
                 {
-                    Log.Warning("sound bank " + bankFile + " is not in the mod; its sounds fall back to the game's");
+                    Log.Warning("sound bank " + bankFile + " is not in the mod; only the form's sound effects fall back to the game's, and its other sounds and the voice lines are silent");
                     continue;
                 }
 

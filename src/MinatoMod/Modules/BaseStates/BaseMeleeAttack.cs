@@ -120,6 +120,7 @@ namespace MinatoMod.Modules.BaseStates
                     swung = true;
                     Util.PlayAttackSpeedSound(swingSoundString, gameObject, attackSpeedStat);
                     PlaySwingEffect();
+                    if (isAuthority) AddRecoil(-1f * attackRecoil, -2f * attackRecoil, -0.5f * attackRecoil, 0.5f * attackRecoil);
                 }
                 // Every tick of the window, and once if a tick passed the whole window.
                 if (isAuthority && (stopwatch <= duration * attackEndPercentTime || !fired))
