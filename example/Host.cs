@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using BepInEx;
 using RoR2;
 using RoR2.ContentManagement;
+using RoR2.SurvivorMannequins;
 using UnityEngine;
 
 namespace MinatoHost
@@ -27,14 +29,17 @@ namespace MinatoHost
             UnityEngine.Object.DontDestroyOnLoad(manager);
             manager.AddComponent(pluginType);
             ContentManager.Load();
+            // The ring's art is missing: one blank particle system lets the tint each ring is given be read.
+            MinatoMod.Survivors.Minato.MinatoAssets.targetRingPrefab.AddComponent<ParticleSystem>();
             return new Host { run = Run.Begin(DifficultyIndex.Normal) };
         }
 
-        // The first MinatoBody on the player's team is the player's own.
-        public CharacterBody Spawn(string bodyName, Vector3 feet, TeamIndex team)
+        // The first MinatoBody on the player's team is the player's own; any other player is another
+        // player's survivor, played from that player's machine.
+        public CharacterBody Spawn(string bodyName, Vector3 feet, TeamIndex team, bool otherPlayer = false)
         {
             bool own = !player && bodyName == "MinatoBody" && team == TeamIndex.Player;
-            CharacterBody body = run.Spawn(bodyName, feet, team, own);
+            CharacterBody body = run.Spawn(bodyName, feet, team, own || otherPlayer, own);
             if (own) player = body;
             return body;
         }
@@ -43,15 +48,49 @@ namespace MinatoHost
         // clones for the bonds; that mod isn't here, so the host marks them as it would.
         public CharacterBody SpawnClone(string partnerName, Vector3 feet)
         {
-            CharacterBody partner = CharacterBody.readOnlyInstancesList.First(b => b.name.StartsWith(partnerName) && b.healthComponent.alive);
+            CharacterBody partner = Nearest(partnerName);
             CharacterBody clone = run.Spawn(partnerName, feet, partner.teamComponent.teamIndex, false);
             clone.master.minionOwnership.ownerMaster = partner.master;
-            if (clones.Count == 0) KizunaMod.Kizuna.RegisterCheck(partnerName.Replace("Body", "") + ".Clone", clones.Contains);
-            clones.Add(clone);
+            Mark(partnerName.Replace("Body", "") + ".Clone", clone);
             return clone;
         }
 
-        private readonly System.Collections.Generic.List<CharacterBody> clones = new System.Collections.Generic.List<CharacterBody>();
+        private readonly Dictionary<string, HashSet<CharacterBody>> marked = new Dictionary<string, HashSet<CharacterBody>>();
+
+        // A partner mod's check (the partner mods aren't here) answers true for the body from now on.
+        public void Mark(string check, CharacterBody body)
+        {
+            if (!marked.TryGetValue(check, out HashSet<CharacterBody> bodies))
+            {
+                marked[check] = bodies = new HashSet<CharacterBody>();
+                KizunaMod.Kizuna.RegisterCheck(check, bodies.Contains);
+            }
+            bodies.Add(body);
+        }
+
+        // The living body of that name nearest the player.
+        public CharacterBody Nearest(string bodyName)
+        {
+            Vector3 from = player ? player.footPosition : Vector3.zero;
+            CharacterBody body = CharacterBody.readOnlyInstancesList
+                .Where(b => b.name.Replace("(Clone)", "") == bodyName && b.healthComponent.alive)
+                .OrderBy(b => (b.footPosition - from).sqrMagnitude).FirstOrDefault();
+            return body ? body : throw new ArgumentException("no living " + bodyName);
+        }
+
+        private GameObject lobby;
+
+        // The character select: Minato's display prefab on the local user's mannequin slot, shown or hidden.
+        public void Lobby(bool shown)
+        {
+            if (!lobby && shown)
+            {
+                lobby = new GameObject("SurvivorMannequinSlot");
+                lobby.AddComponent<SurvivorMannequinSlotController>().networkUser = NetworkUser.Local();
+                UnityEngine.Object.Instantiate(SurvivorCatalog.allSurvivorDefs.First().displayPrefab, lobby.transform);
+            }
+            else if (lobby) lobby.SetActive(shown);
+        }
 
         // One frame, with the player looking at the aimed point and pushing the move input.
         public void Step()

@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using EntityStates;
+using MinatoMod.Survivors.Minato.Components;
 using RoR2;
 using RoR2.Skills;
 using UnityEngine;
@@ -71,7 +74,7 @@ namespace MinatoHost
                 case "spawn" when a.Length > 5 && a[5] == "clone": host.SpawnClone(a[1], V(a, 2)); break;
                 case "spawn":
                     bool onPlayers = a.Length > 5 ? a[5] == "player" : a[1] == "MinatoBody" && !host.player;
-                    host.Spawn(a[1], V(a, 2), onPlayers ? TeamIndex.Player : TeamIndex.Monster);
+                    host.Spawn(a[1], V(a, 2), onPlayers ? TeamIndex.Player : TeamIndex.Monster, a.Length > 5 && a[5] == "player");
                     break;
                 case "aim": host.aimPoint = V(a, 1); break;
                 case "move": host.move = new Vector3(F(a[1]), 0f, F(a[2])); break;
@@ -85,6 +88,10 @@ namespace MinatoHost
                     if (!KizunaMod.Kizuna.StartBond(a[1], host.player, a[2])) Engine.Log("bond: no " + a[1] + " with a living " + a[2] + " and an enemy");
                     break;
                 case "raise": KizunaMod.Kizuna.RaiseBy(a[1], a[2], a.Length > 3 ? F(a[3]) : 1f); break;
+                case "ask": Engine.Log($"{a[1]} of {a[2]}: {KizunaMod.Kizuna.Ask(a[1], host.Nearest(a[2]))}"); break;
+                case "mark": host.Mark(a[1], host.Nearest(a[2])); break;
+                case "stage": Stage.Begin(); break;
+                case "lobby": host.Lobby(a.Length < 2 || a[1] != "off"); break;
                 case "gameover":
                     host.run.selectedDifficulty = Difficulty(a[1]);
                     host.run.BeginGameOver(RoR2Content.GameEndings.MainEnding);
@@ -111,7 +118,8 @@ namespace MinatoHost
                     .Where(def => body.GetBuffCount(def) > 0)
                     .Select(def => def.name + (body.GetBuffCount(def) > 1 ? " x" + body.GetBuffCount(def) : "")));
                 Engine.Log($"{body.name.Replace("(Clone)", "")} [{body.teamComponent.teamIndex}] at {body.footPosition}: health {health.health:0.0}/{health.fullCombinedHealth:0}"
-                    + (health.barrier > 0f ? $" + barrier {health.barrier:0.0}" : "") + (buffs.Length > 0 ? "; buffs " + buffs : ""));
+                    + (health.barrier > 0f ? $" + barrier {health.barrier:0.0}" : "") + (buffs.Length > 0 ? "; buffs " + buffs : "")
+                    + ((body.bodyFlags & CharacterBody.BodyFlags.IgnoreFallDamage) != 0 ? "; ignores fall damage" : ""));
                 foreach (EntityStateMachine machine in body.GetComponents<EntityStateMachine>())
                 {
                     Engine.Log($"  {machine.customName}: {machine.state?.GetType().Name}");
@@ -123,7 +131,10 @@ namespace MinatoHost
                         if (skill) Engine.Log($"  {skill.skillDef.skillName}: {skill.stock}/{skill.maxStock}" + (skill.stock < skill.maxStock ? $", {skill.cooldownRemaining:0.0} s" : ""));
                     }
                 }
+                if (body.GetComponent<HiraishinIndicator>()) Rings(body.GetComponent<HiraishinIndicator>());
             }
+            int afterimages = UnityEngine.Object.FindObjectsOfType<Afterimage>().Length;
+            if (afterimages > 0) Engine.Log($"afterimages: {afterimages}");
             foreach (RoR2.UI.HUD hud in RoR2.UI.HUD.readOnlyInstanceList)
             {
                 string texts = string.Join(" | ", hud.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true)
@@ -131,6 +142,32 @@ namespace MinatoHost
                     .Select(t => t.name + ": " + t.text));
                 Engine.Log("HUD: " + texts);
             }
+        }
+
+        // The indicator keeps its rings to itself: the main ring on the aimed target, and a small ring
+        // on each other target, full within reach and sight, dimmed beyond.
+        private static void Rings(HiraishinIndicator indicator)
+        {
+            const BindingFlags own = BindingFlags.Instance | BindingFlags.NonPublic;
+            var ring = (GameObject)typeof(HiraishinIndicator).GetField("ring", own).GetValue(indicator);
+            if (ring && ring.activeSelf) Engine.Log($"  main ring ({indicator.aim}, {indicator.distance:0} m) on {At(ring.transform.position)}");
+            var markers = (IDictionary)typeof(HiraishinIndicator).GetField("markers", own).GetValue(indicator);
+            foreach (DictionaryEntry marker in markers)
+            {
+                Type type = marker.Value.GetType();
+                Color tint = ((ParticleSystem[])type.GetField("particles").GetValue(marker.Value))[0].main.startColor.color;
+                Color color = ((Color[])type.GetField("colors").GetValue(marker.Value))[0];
+                Engine.Log($"  small ring on {((UnityEngine.Object)marker.Key).name.Replace("(Clone)", "")}" + (tint.a < color.a * 0.7f ? " (dimmed)" : " (full)"));
+            }
+        }
+
+        // What stands at the point: a kunai or a body's core, or the point itself.
+        private static string At(Vector3 point)
+        {
+            var kunai = HiraishinKunai.all.FirstOrDefault(k => k && (k.transform.position - point).sqrMagnitude < 0.0001f);
+            if (kunai) return "a kunai";
+            var body = CharacterBody.readOnlyInstancesList.FirstOrDefault(b => (b.corePosition - point).sqrMagnitude < 0.0001f);
+            return body ? body.name.Replace("(Clone)", "") : point.ToString();
         }
     }
 }

@@ -91,16 +91,17 @@ namespace MinatoMod.Tests
         public void HiraishinTakesAnEnemySasukeMarkedAndAPartnersNarutoClone()
         {
             var (h, minato, enemy) = Game.Duel(10f);
-            h.Spawn("SasukeMangekyouBody", new Vector3(3f, 0f, 0f), TeamIndex.Player);
-            Kizuna.RegisterCheck("SasukeMangekyou.Marked", body => body == enemy);
+            h.Spawn("SasukeMangekyouBody", new Vector3(3f, 0f, 0f), TeamIndex.Player, true);
+            h.Mark("SasukeMangekyou.Marked", enemy);
             h.Press("utility");
             h.Wait(1f);
             Assert.True(Game.Logged("kizuna signal: Minato.Arrived from MinatoBody to LemurianBody (0)"));
             Assert.True(Vector3.Distance(minato.footPosition, new Vector3(0f, 0f, 10f)) < 3f);
-            CharacterBody naruto = h.Spawn("NarutoShippudenBody", new Vector3(-3f, 0f, 0f), TeamIndex.Player);
-            CharacterBody clone = h.Spawn("NarutoShippudenBody", new Vector3(-10f, 0f, 20f), TeamIndex.Player);
-            clone.master.minionOwnership.ownerMaster = naruto.master;
-            Kizuna.RegisterCheck("NarutoShippuden.Clone", body => body == clone);
+            // A clone of another partner first: only the Naruto Shippuden clones are his targets.
+            h.Spawn("NarutoBody", new Vector3(-3f, 0f, -3f), TeamIndex.Player, true);
+            h.SpawnClone("NarutoBody", new Vector3(-3f, 0f, -6f));
+            h.Spawn("NarutoShippudenBody", new Vector3(-3f, 0f, 0f), TeamIndex.Player, true);
+            CharacterBody clone = h.SpawnClone("NarutoShippudenBody", new Vector3(-10f, 0f, 20f));
             h.aimPoint = clone.corePosition;
             h.Press("utility");
             h.Wait(1f);

@@ -111,9 +111,15 @@ namespace MinatoMod.Tests
         public void GoldenHiraishinBlinksToTheAimedEnemyForAStockAndNeverThrows()
         {
             var (h, minato, enemy) = Transformed(20f);
+            // Other players' survivors: one within 2 m is carried along, one farther stays.
+            CharacterBody near = h.Spawn("NarutoBody", new Vector3(1.5f, 0f, 0f), TeamIndex.Player, true);
+            CharacterBody far = h.Spawn("NarutoBody", new Vector3(-3f, 0f, 0f), TeamIndex.Player, true);
+            h.Step();
             h.Press("utility");
             h.Wait(0.5f);
             Assert.True(Vector3.Distance(minato.footPosition, new Vector3(0f, 0f, 20f)) < 3f);
+            Assert.True(Vector3.Distance(near.footPosition, minato.footPosition) < 2f);
+            Assert.True(Vector3.Distance(far.footPosition, new Vector3(-3f, 0f, 0f)) < 0.01f);
             Assert.True(Dealt("36.0"));
             Assert.True(Game.Logged("effect: MinatoChakraArms"));
             h.aimPoint = new Vector3(0f, 1f, 0f);

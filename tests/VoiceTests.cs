@@ -59,14 +59,14 @@ namespace MinatoMod.Tests
         public void MannequinSpeaksAQuarterSecondAfterEachShow()
         {
             Host h = Game.Start();
-            GameObject display = Object.Instantiate(SurvivorCatalog.allSurvivorDefs.Single().displayPrefab);
+            h.Lobby(true);
             h.Wait(0.2f);
             Assert.Equal(0, Said("Lobby"));
             h.Wait(0.1f);
             Assert.Equal(1, Said("Lobby"));
-            display.SetActive(false);
+            h.Lobby(false);
             h.Wait(0.5f);
-            display.SetActive(true);
+            h.Lobby(true);
             h.Wait(0.5f);
             Assert.Equal(2, Said("Lobby"));
         }

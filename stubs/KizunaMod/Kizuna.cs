@@ -65,6 +65,15 @@ namespace KizunaMod
         public static IEnumerable<Vector3> Places(string name, CharacterBody body) =>
             services.TryGetValue(name, out var places) ? ((Func<CharacterBody, List<Vector3>>)places)(body) : Enumerable.Empty<Vector3>();
 
+        // Host-facing: a partner asks the service of that name about the body, as the kind of service it was registered.
+        public static string Ask(string name, CharacterBody body)
+        {
+            services.TryGetValue(name, out var service);
+            if (service is Func<CharacterBody, int>) return Count(name, body).ToString();
+            if (service is Func<CharacterBody, List<Vector3>>) return Places(name, body).Any() ? string.Join(" ", Places(name, body)) : "none";
+            return Check(name, body).ToString();
+        }
+
         public static void On(string signalName, Action<Signal> handler)
         {
             handlers.TryGetValue(signalName, out var all);

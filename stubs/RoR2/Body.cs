@@ -61,7 +61,7 @@ namespace RoR2
         }
         public float radius => characterMotor ? characterMotor.capsuleRadius : 1f;
         public bool isPlayerControlled => master && master.playerCharacterMasterController;
-        public bool hasEffectiveAuthority => true;
+        public bool hasEffectiveAuthority { get; internal set; } = true;
         public bool shouldAim => aimTimer > 0f;
 
         bool sprinting;

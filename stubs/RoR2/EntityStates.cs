@@ -123,7 +123,7 @@ namespace EntityStates
 
         public GameObject gameObject => outer.gameObject;
         public Transform transform => outer.transform;
-        public bool isAuthority => true;
+        public bool isAuthority => !characterBody || characterBody.hasEffectiveAuthority;
         public CharacterBody characterBody => outer.body;
         public CharacterMotor characterMotor => outer.motor;
         public CharacterDirection characterDirection => outer.direction;

@@ -77,8 +77,9 @@ namespace RoR2
         }
 
         // Host: a body of that name on a team. A monster gets its registered master (with its AI)
-        // or a blank one; a player's master belongs to the local user, who gets a camera and a HUD.
-        public CharacterBody Spawn(string bodyName, Vector3 position, TeamIndex team, bool player)
+        // or a blank one; a player's master has none. The local user's player gets a camera and a
+        // HUD; another player's body is played from that player's machine, not under this one's authority.
+        public CharacterBody Spawn(string bodyName, Vector3 position, TeamIndex team, bool player, bool local = true)
         {
             var bodyPrefab = BodyCatalog.FindBodyPrefab(bodyName);
             var masterPrefab = player ? null : MasterCatalog.masters.Find(m => m.GetComponent<CharacterMaster>().bodyPrefab == bodyPrefab);
@@ -88,7 +89,8 @@ namespace RoR2
             master.bodyPrefab = bodyPrefab;
             master.teamIndex = team;
             var body = master.SpawnBody(position, Quaternion.identity);
-            if (player) NetworkUser.Local().Possess(master, body);
+            if (player && local) NetworkUser.Local().Possess(master, body);
+            body.hasEffectiveAuthority = !player || local;
             return body;
         }
     }
@@ -136,7 +138,8 @@ namespace RoR2
 
         public CharacterBody GetCurrentBody() => master ? master.GetBody() : null;
 
-        internal static NetworkUser Local()
+        // Host-facing too.
+        public static NetworkUser Local()
         {
             if (localPlayers.Count == 0)
             {
