@@ -72,9 +72,7 @@ namespace MinatoHost
         public CharacterBody Nearest(string bodyName)
         {
             Vector3 from = player ? player.footPosition : Vector3.zero;
-            CharacterBody body = CharacterBody.readOnlyInstancesList
-                .Where(b => b.name.Replace("(Clone)", "") == bodyName && b.healthComponent.alive)
-                .OrderBy(b => (b.footPosition - from).sqrMagnitude).FirstOrDefault();
+            CharacterBody body = KizunaMod.Kizuna.Living(bodyName).OrderBy(b => (b.footPosition - from).sqrMagnitude).FirstOrDefault();
             return body ? body : throw new ArgumentException("no living " + bodyName);
         }
 

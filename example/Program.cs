@@ -131,7 +131,8 @@ namespace MinatoHost
                         if (skill) Engine.Log($"  {skill.skillDef.skillName}: {skill.stock}/{skill.maxStock}" + (skill.stock < skill.maxStock ? $", {skill.cooldownRemaining:0.0} s" : ""));
                     }
                 }
-                if (body.GetComponent<HiraishinIndicator>()) Rings(body.GetComponent<HiraishinIndicator>());
+                HiraishinIndicator indicator = body.GetComponent<HiraishinIndicator>();
+                if (indicator) Rings(indicator);
             }
             int afterimages = UnityEngine.Object.FindObjectsOfType<Afterimage>().Length;
             if (afterimages > 0) Engine.Log($"afterimages: {afterimages}");

@@ -70,7 +70,11 @@ namespace KizunaMod
         {
             services.TryGetValue(name, out var service);
             if (service is Func<CharacterBody, int>) return Count(name, body).ToString();
-            if (service is Func<CharacterBody, List<Vector3>>) return Places(name, body).Any() ? string.Join(" ", Places(name, body)) : "none";
+            if (service is Func<CharacterBody, List<Vector3>>)
+            {
+                string places = string.Join(" ", Places(name, body));
+                return places.Length > 0 ? places : "none";
+            }
             return Check(name, body).ToString();
         }
 
@@ -98,7 +102,8 @@ namespace KizunaMod
 
         static bool Alive(CharacterBody body) => body && body.healthComponent && body.healthComponent.alive;
 
-        internal static IEnumerable<CharacterBody> Living(string bodyName) =>
+        // Host-facing too.
+        public static IEnumerable<CharacterBody> Living(string bodyName) =>
             CharacterBody.readOnlyInstancesList.Where(body => Alive(body) && Kind(body) == bodyName);
 
         public static bool ArePartners(CharacterBody a, CharacterBody b) =>

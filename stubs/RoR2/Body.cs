@@ -301,12 +301,15 @@ namespace RoR2
         public void BeginRagdoll(Vector3 force)
         {
             foreach (MonoBehaviour component in componentsToDisableOnRagdoll ?? new MonoBehaviour[0]) if (component) component.enabled = false;
-            foreach (Transform bone in bones ?? new Transform[0])
+            Transform[] limp = bones ?? new Transform[0];
+            foreach (Transform bone in limp)
             {
-                if (bone.GetComponent<Rigidbody>()) bone.GetComponent<Rigidbody>().isKinematic = false;
-                if (bone.GetComponent<Collider>()) bone.GetComponent<Collider>().enabled = true;
+                Rigidbody body = bone.GetComponent<Rigidbody>();
+                Collider collider = bone.GetComponent<Collider>();
+                if (body) body.isKinematic = false;
+                if (collider) collider.enabled = true;
             }
-            Engine.Log(bones != null && bones.Length > 0 ? $"ragdoll begins: {name} goes limp on {bones.Length} bones" : $"ragdoll begins: {name} has no bones to go limp");
+            Engine.Log(limp.Length > 0 ? $"ragdoll begins: {name} goes limp on {limp.Length} bones" : $"ragdoll begins: {name} has no bones to go limp");
         }
     }
 

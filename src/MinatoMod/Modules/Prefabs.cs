@@ -56,13 +56,7 @@ namespace MinatoMod.Modules
             EntityStateMachine machine = AddMachine(prefab, machineName, mainStateType ?? typeof(Idle), initalStateType ?? typeof(Idle));
 
             CharacterDeathBehavior deathBehavior = prefab.GetComponent<CharacterDeathBehavior>();
-            if (addToHandler && deathBehavior)
-            {
-                EntityStateMachine[] idle = deathBehavior.idleStateMachine;
-                Array.Resize(ref idle, idle.Length + 1);
-                idle[idle.Length - 1] = machine;
-                deathBehavior.idleStateMachine = idle;
-            }
+            if (addToHandler && deathBehavior) deathBehavior.idleStateMachine = With(deathBehavior.idleStateMachine, machine);
             if (addToNetworkStateMachine) Synchronize(prefab, machine);
         }
 
@@ -70,11 +64,14 @@ namespace MinatoMod.Modules
         private static void Synchronize(GameObject prefab, EntityStateMachine machine)
         {
             NetworkStateMachine networkMachine = prefab.GetComponent<NetworkStateMachine>();
-            if (!networkMachine) return;
-            EntityStateMachine[] synced = networkMachine.stateMachines;
-            Array.Resize(ref synced, synced.Length + 1);
-            synced[synced.Length - 1] = machine;
-            networkMachine.stateMachines = synced;
+            if (networkMachine) networkMachine.stateMachines = With(networkMachine.stateMachines, machine);
+        }
+
+        private static EntityStateMachine[] With(EntityStateMachine[] machines, EntityStateMachine machine)
+        {
+            Array.Resize(ref machines, machines.Length + 1);
+            machines[machines.Length - 1] = machine;
+            return machines;
         }
 
         private static EntityStateMachine AddMachine(GameObject prefab, string machineName, Type mainStateType, Type initalStateType)
