@@ -200,6 +200,10 @@ namespace MinatoMod.Tests
             // 5000 dealt: 250 experience, past level 1 (125) but short of level 2 (125 + 200).
             Assert.Equal(1, minato.GetBuffCount(FormMastery.levelBuff));
             Assert.Equal(1040f, minato.damage, 3);
+            // A hit past the health left earns only what it removes: 100 health, 5 experience.
+            enemy.healthComponent.health = 100f;
+            enemy.healthComponent.TakeDamage(new DamageInfo { attacker = minato.gameObject, damage = 5000f });
+            Assert.Equal(130f, FormMastery.Of(minato).experience, 3);
         }
 
         [Fact]

@@ -185,6 +185,9 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 HiraishinMarks.Absorb(characterBody, enemyBody, blastPoint, Radius);
             }
 
+            // The orb is cleared on every peer at arrival.
+            RasenganCast.Get(gameObject).Clear();
+
             // Blasts and the arrival burst are fired only by the authority, so they happen once.
             if (!isAuthority) return;
 
@@ -204,9 +207,6 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             }
 
             KyuubiContent.ArrivalBurst(characterBody, arrival);
-
-            // The orb is cleared on every peer at arrival.
-            RasenganCast.Get(gameObject).Clear();
         }
 
         public override void OnExit()

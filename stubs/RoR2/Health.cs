@@ -47,13 +47,14 @@ namespace RoR2
 
             float armor = body ? body.armor : 0f;
             float amount = damageInfo.damage * (damageInfo.crit ? 2f : 1f) * (armor >= 0f ? 100f / (100f + armor) : 2f - 100f / (100f - armor));
+            float combinedHealthBeforeDamage = combinedHealth;
             float absorbed = Mathf.Min(barrier, amount);
             barrier -= absorbed;
             health -= amount - absorbed;
             if (damageInfo.force != Vector3.zero) TakeDamageForce(damageInfo.force);
             Engine.Log($"damage: {who} {amount:0.0}{(damageInfo.crit ? " (crit)" : "")}");
 
-            var report = new DamageReport(damageInfo, this, amount);
+            var report = new DamageReport(damageInfo, this, amount, combinedHealthBeforeDamage);
             GlobalEventManager.ServerDamageDealt(report);
             if (alive) return;
             Engine.Log($"death: {Util.Name(this)} (by {Util.Name(damageInfo.attacker)})");
@@ -139,13 +140,14 @@ namespace RoR2
         public DamageInfo damageInfo;
         public HealthComponent victim;
         public CharacterBody victimBody, attackerBody;
-        public float damageDealt;
+        public float damageDealt, combinedHealthBeforeDamage;
 
-        public DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt)
+        public DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt, float combinedHealthBeforeDamage)
         {
             this.damageInfo = damageInfo;
             this.victim = victim;
             this.damageDealt = damageDealt;
+            this.combinedHealthBeforeDamage = combinedHealthBeforeDamage;
             victimBody = victim.body;
             attackerBody = damageInfo.attacker ? damageInfo.attacker.GetComponent<CharacterBody>() : null;
         }

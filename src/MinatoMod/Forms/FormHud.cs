@@ -68,7 +68,15 @@ namespace MinatoMod.Forms
             // SetKey skips identical text, so the string built here each frame reaches the label
             // only when the key or the level changes.
             SetKey(Modules.Config.KeyLabel(definition.key != null ? definition.key.Value.ToString() : "X", true) + FormMastery.HudSuffix(targetBody));
-            if (tooltip) tooltip.overrideBodyText = FormMastery.Tooltip(targetBody, definition);
+            if (tooltip)
+            {
+                // Set each frame, since a new target may wear another form than the one the slot
+                // was built for.
+                tooltip.titleToken = definition.nameToken;
+                tooltip.bodyToken = definition.descriptionToken;
+                tooltip.titleColor = definition.color;
+                tooltip.overrideBodyText = FormMastery.Tooltip(targetBody, definition);
+            }
 
             picture.enabled = true;
             picture.sprite = definition.icon;
@@ -155,12 +163,6 @@ namespace MinatoMod.Forms
             // The clone stays in place without being marked built if it has no picture, so the
             // next frame builds another one.
             if (!picture) return false;
-            if (tooltip)
-            {
-                tooltip.titleToken = definition.nameToken;
-                tooltip.bodyToken = definition.descriptionToken;
-                tooltip.titleColor = definition.color;
-            }
             glow = Glow(picture);
             built = true;
             return true;

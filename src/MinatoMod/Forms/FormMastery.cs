@@ -95,7 +95,7 @@ namespace MinatoMod.Forms
             FormMastery mastery = Of(attacker);
             // Only the health the strike could remove counts, never overkill.
             if (mastery) mastery.Gain(Mathf.Min(report.damageDealt,
-                report.victim.fullCombinedHealth) * damageShare);
+                report.combinedHealthBeforeDamage) * damageShare);
         }
 
         // The damage of a form wearer's minions counts for the wearer.
