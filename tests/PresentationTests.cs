@@ -36,7 +36,7 @@ namespace MinatoMod.Tests
         {
             Host h = Game.Start();
             CharacterBody minato = h.Spawn("MinatoBody", Vector3.zero, TeamIndex.Player);
-            EntityStateMachine body = EntityStateMachine.FindByCustomName(minato.gameObject, "Body");
+            EntityStateMachine bodyMachine = EntityStateMachine.FindByCustomName(minato.gameObject, "Body");
             CharacterModel model = minato.modelLocator.modelTransform.GetComponent<CharacterModel>();
             h.Wait(0.9f);
             Assert.Equal(1, model.invisibilityCount);
@@ -45,9 +45,9 @@ namespace MinatoMod.Tests
             h.Wait(0.2f);
             Assert.Equal(0, model.invisibilityCount);
             h.Wait(2.55f);
-            Assert.IsType<MinatoIntro>(body.state);
+            Assert.IsType<MinatoIntro>(bodyMachine.state);
             h.Wait(0.1f);
-            Assert.IsType<MinatoMain>(body.state);
+            Assert.IsType<MinatoMain>(bodyMachine.state);
             Assert.False(minato.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             Assert.True(Game.Logged("sound: Play_Minato_Intro_0 (MinatoBody)"));
             Assert.True(Game.Logged("camera: back behind the body over 0.6 s"));
@@ -61,15 +61,15 @@ namespace MinatoMod.Tests
             try
             {
                 CharacterBody minato = h.Spawn("MinatoBody", Vector3.zero, TeamIndex.Player);
-                EntityStateMachine body = EntityStateMachine.FindByCustomName(minato.gameObject, "Body");
+                EntityStateMachine bodyMachine = EntityStateMachine.FindByCustomName(minato.gameObject, "Body");
                 h.move = Vector3.forward;
                 h.Wait(2f);
                 Assert.Equal(1, minato.modelLocator.modelTransform.GetComponent<CharacterModel>().invisibilityCount);
                 FadeToBlackManager.fadeCount = 0;
                 h.Wait(1.25f);
-                Assert.IsType<MinatoIntro>(body.state);
+                Assert.IsType<MinatoIntro>(bodyMachine.state);
                 h.Wait(0.1f);
-                Assert.IsType<MinatoMain>(body.state);
+                Assert.IsType<MinatoMain>(bodyMachine.state);
             }
             finally { FadeToBlackManager.fadeCount = 0; }
         }

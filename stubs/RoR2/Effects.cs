@@ -132,14 +132,14 @@ namespace RoR2
 
     public static partial class Util
     {
-        static uint playing;
+        static uint lastPlayingId;
 
         internal static string Name(Object o) => o ? o.name.Replace("(Clone)", "") : "none";
 
         public static uint PlaySound(string soundString, GameObject gameObject)
         {
             Engine.Log($"sound: {soundString} ({Name(gameObject)})");
-            return ++playing;
+            return ++lastPlayingId;
         }
 
         public static uint PlayAttackSpeedSound(string soundString, GameObject gameObject, float attackSpeedStat) => PlaySound(soundString, gameObject);

@@ -101,9 +101,9 @@ namespace RoR2
             return bodyObject;
         }
 
-        static EntityStateMachine Machine(GameObject body, string name, System.Type main, System.Type initial)
+        static EntityStateMachine Machine(GameObject bodyObject, string name, System.Type main, System.Type initial)
         {
-            var machine = body.AddComponent<EntityStateMachine>();
+            var machine = bodyObject.AddComponent<EntityStateMachine>();
             machine.customName = name;
             machine.mainStateType = new SerializableEntityStateType(main);
             machine.initialStateType = new SerializableEntityStateType(initial);

@@ -54,7 +54,7 @@ public static partial class Engine
 
     internal static T MakePrefab<T>(T obj) where T : Object
     {
-        GameObject g = Root(obj).transform.root.gameObject;
+        GameObject g = GameObjectOf(obj).transform.root.gameObject;
         g.prefab = true;
         RefreshTree(g);
         return obj;
@@ -112,13 +112,13 @@ public static partial class Engine
         RefreshTree(g);
     }
 
-    internal static GameObject Root(Object o) => o as GameObject ?? (o as Component)?.gameObject;
+    internal static GameObject GameObjectOf(Object o) => o as GameObject ?? (o as Component)?.gameObject;
 
     // Instantiate: the hierarchy is built asleep, fields are copied with references into it pointed at the copies.
     internal static T Copy<T>(T original, Transform parent, bool hold) where T : Object
     {
         Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-        GameObject source = Root(original);
+        GameObject source = GameObjectOf(original);
         if (source is null)
         {
             Object o = (Object)Activator.CreateInstance(original.GetType(), true);
@@ -141,17 +141,17 @@ public static partial class Engine
         foreach (Component c in source.parts)
         {
             if (c is Transform) continue;
-            Component n = (Component)Activator.CreateInstance(c.GetType(), true);
-            n.go = g;
-            g.parts.Add(n);
-            map[c] = n;
+            Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+            copy.go = g;
+            g.parts.Add(copy);
+            map[c] = copy;
         }
         foreach (Transform child in source.transform.children)
         {
-            GameObject k = Tree(child.gameObject, map);
-            k.prefab = false;
-            k.transform.above = g.transform;
-            g.transform.children.Add(k.transform);
+            GameObject childCopy = Tree(child.gameObject, map);
+            childCopy.prefab = false;
+            childCopy.transform.above = g.transform;
+            g.transform.children.Add(childCopy.transform);
         }
         return g;
     }

@@ -25,7 +25,7 @@ public partial class Object
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
     {
         T copy = Engine.Copy(original, null, true);
-        GameObject root = Engine.Root(copy);
+        GameObject root = Engine.GameObjectOf(copy);
         root.transform.SetPositionAndRotation(position, rotation);
         Engine.Wake(root);
         return copy;
@@ -40,7 +40,7 @@ public partial class Object
     public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.Kill(obj);
     public static void DontDestroyOnLoad(Object target)
     {
-        GameObject g = Engine.Root(target);
+        GameObject g = Engine.GameObjectOf(target);
         if (g is object) g.transform.root.gameObject.keep = true;
     }
 }

@@ -69,7 +69,7 @@ public static partial class Physics
     {
         if (!ground)
         {
-            GameObject g = new GameObject("Ground") { layer = 11, keep = true };
+            GameObject g = new GameObject("Ground") { layer = RoR2.LayerIndex.world.intVal, keep = true };
             ground = g.AddComponent<BoxCollider>();
             ground.center = new Vector3(0f, -500f, 0f);
             ground.size = new Vector3(1e6f, 1000f, 1e6f);
