@@ -9,7 +9,7 @@ namespace MinatoMod.Survivors.Minato.Components
         public int hits;
         public bool spent;
         // When the last blow of this string landed.
-        float struck = float.NegativeInfinity;
+        float struckAt = float.NegativeInfinity;
         CharacterMotor motor;
 
         // Whether the aim points down by at least the given angle.
@@ -29,13 +29,13 @@ namespace MinatoMod.Survivors.Minato.Components
         public void Struck()
         {
             // Fixed time, to match the FixedUpdate that clears it.
-            struck = Time.fixedTime;
+            struckAt = Time.fixedTime;
         }
 
         public bool Striking(float seconds)
         {
             // Before any blow struck is negative infinity, so this is false.
-            return Time.fixedTime - struck <= seconds;
+            return Time.fixedTime - struckAt <= seconds;
         }
 
         void Awake()
@@ -53,7 +53,7 @@ namespace MinatoMod.Survivors.Minato.Components
 
             hits = 0;
             spent = false;
-            struck = float.NegativeInfinity;
+            struckAt = float.NegativeInfinity;
         }
     }
 }

@@ -35,7 +35,7 @@ namespace MinatoMod.Survivors.Minato.Components
 
         // each leg bone, paired with the bone its segment ends at, and the capsule's radius. The collider sits on the first
         // bone and spans to the second.
-        static readonly (string, string, float)[] legs =
+        static readonly (string root, string end, float radius)[] legs =
         {
             (P + "l thigh", P + "l calf", 0.09f), (P + "r thigh", P + "r calf", 0.09f),
             (P + "l calf", P + "l foot", 0.09f), (P + "r calf", P + "r foot", 0.09f),
@@ -73,9 +73,9 @@ namespace MinatoMod.Survivors.Minato.Components
             List<Component> bodyColliders = new List<Component>();
             if (capsule != null)
             {
-                foreach ((string, string, float) leg in legs)
+                foreach ((string root, string end, float radius) leg in legs)
                 {
-                    if (!bones.TryGetValue(leg.Item1, out Transform root) || !bones.TryGetValue(leg.Item2, out Transform end))
+                    if (!bones.TryGetValue(leg.root, out Transform root) || !bones.TryGetValue(leg.end, out Transform end))
                     {
                         continue;
                     }
@@ -85,18 +85,18 @@ namespace MinatoMod.Survivors.Minato.Components
                     Vector3 along = root.InverseTransformPoint(end.position);
                     int axis = DominantAxis(along);
 
-                    Component body = root.gameObject.AddComponent(capsule);
+                    Component collider = root.gameObject.AddComponent(capsule);
                     // Centred halfway along the segment: for an end at (0, 0.4, 0) the centre is
                     // (0, 0.2, 0).
-                    Set(body, "m_Center", along * 0.5f);
-                    Set(body, "m_Radius", leg.Item3);
+                    Set(collider, "m_Center", along * 0.5f);
+                    Set(collider, "m_Radius", leg.radius);
                     // The height includes both rounded caps: a 0.4 segment with radius 0.09 gives
                     // 0.4 + 0.18 = 0.58.
-                    Set(body, "m_Height", Mathf.Abs(along[axis]) + 2f * leg.Item3);
+                    Set(collider, "m_Height", Mathf.Abs(along[axis]) + 2f * leg.radius);
                     // The enum is set from its integer, so 0, 1 and 2 must stay x, y and z in the
                     // engine's own enum.
-                    SetEnum(body, "m_Direction", axis);
-                    bodyColliders.Add(body);
+                    SetEnum(collider, "m_Direction", axis);
+                    bodyColliders.Add(collider);
                 }
             }
 
@@ -130,22 +130,22 @@ namespace MinatoMod.Survivors.Minato.Components
         }
 
         // The collider list is filled through IList, created as the field's own declared type when it is still empty.
-        static void AddColliders(Component dynamic, List<Component> colliders)
+        static void AddColliders(Component panel, List<Component> colliders)
         {
-            FieldInfo list = dynamic.GetType().GetField("m_Colliders", BindingFlags.Public | BindingFlags.Instance);
+            FieldInfo field = panel.GetType().GetField("m_Colliders", BindingFlags.Public | BindingFlags.Instance);
             // With no leg colliders the panel's own list is left untouched.
-            if (list == null || colliders.Count == 0)
+            if (field == null || colliders.Count == 0)
             {
                 return;
             }
 
-            IList collection = list.GetValue(dynamic) as IList;
+            IList collection = field.GetValue(panel) as IList;
             if (collection == null)
             {
                 // Created only if the field held null; a list already there is added to, not
                 // replaced.
-                collection = Activator.CreateInstance(list.FieldType) as IList;
-                list.SetValue(dynamic, collection);
+                collection = Activator.CreateInstance(field.FieldType) as IList;
+                field.SetValue(panel, collection);
             }
 
             if (collection == null)
@@ -153,9 +153,9 @@ namespace MinatoMod.Survivors.Minato.Components
                 return;
             }
 
-            foreach (Component body in colliders)
+            foreach (Component collider in colliders)
             {
-                collection.Add(body);
+                collection.Add(collider);
             }
         }
 

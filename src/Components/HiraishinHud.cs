@@ -56,7 +56,6 @@ namespace MinatoMod.Survivors.Minato.Components
 				return;
 			}
 			label.gameObject.SetActive(true);
-			var prefix = "QUANENIA_MINATO_";
 			// Only OutOfReach counts as not ok; Catch and Blink pulse like Ready.
 			var ok = indicator.aim != HiraishinIndicator.Aim.OutOfReach;
 			var key = indicator.aim switch
@@ -66,8 +65,7 @@ namespace MinatoMod.Survivors.Minato.Components
 				HiraishinIndicator.Aim.OutOfReach => "HUD_OUT_OF_REACH",
 				_ => "HUD_HIRAISHIN",
 			};
-			var what = Language.GetString(prefix + key);
-			label.text = $"{what}  ·  {indicator.distance:0} m";
+			label.text = $"{Language.GetString(MinatoSurvivor.MINATO_PREFIX + key)}  ·  {indicator.distance:0} m";
 			if (indicator.atEnemy && indicator.seals > 0)
 			{
 				label.text += $"  ·  ×{indicator.seals}";

@@ -36,7 +36,7 @@ namespace MinatoMod.Survivors.Minato.Components
 		/// The rings are only driven for the local, player-controlled, living body, and only once
 		/// the ring prefab has loaded.
 		/// </summary>
-		private bool Mine() => (bool)body && (bool)inputs && body.hasEffectiveAuthority && (bool)body.master && (bool)body.master.playerCharacterMasterController && (bool)body.healthComponent && body.healthComponent.alive && (bool)MinatoAssets.targetRingPrefab;
+		private bool Mine() => body && inputs && body.hasEffectiveAuthority && body.master && body.master.playerCharacterMasterController && body.healthComponent && body.healthComponent.alive && MinatoAssets.targetRingPrefab;
 
 		private void Update()
 		{
@@ -54,17 +54,17 @@ namespace MinatoMod.Survivors.Minato.Components
 				var camera = Camera.main;
 				var eye = camera ? camera.transform.position : ray.origin;
 				var kyuubi = Survivors.Minato.KyuubiMode.KyuubiContent.IsTransformed(body);
-				var aimed = HiraishinMarks.FindFlying(body, 90f);
+				var aimed = HiraishinMarks.FindFlying(body, MinatoStaticValues.jumpRange);
 				// Kyuubi mode shrinks the search reach from 90 to 35.
-				var reach = kyuubi ? 35f : 90f;
+				var reach = kyuubi ? KyuubiMode.KyuubiStaticValues.blinkRange : MinatoStaticValues.jumpRange;
 				if (!aimed.Valid)
 				{
-					aimed = HiraishinMarks.Find(body, ray, reach, 14f, kyuubi);
+					aimed = HiraishinMarks.Find(body, ray, reach, MinatoStaticValues.jumpAngle, kyuubi);
 				}
 				// In Kyuubi mode, with nothing marked in reach, the aimed enemy itself is the target.
 				if (!aimed.Valid && kyuubi && !Survivors.Minato.KyuubiMode.KyuubiContent.IsExhausted(body))
 				{
-					aimed = HiraishinMarks.AimedEnemy(body, ray, reach, 10f);
+					aimed = HiraishinMarks.AimedEnemy(body, ray, reach, KyuubiMode.KyuubiStaticValues.blinkEnemyAngle);
 				}
 				if (aimed.Valid)
 				{
@@ -80,7 +80,7 @@ namespace MinatoMod.Survivors.Minato.Components
 				{
 					// When nothing is in reach, a wider 250 search still reports what lies beyond
 					// reach, so the HUD can say out of reach instead of nothing.
-					var beam = kyuubi ? HiraishinMarks.AimedPoint(body, ray, 35f) : HiraishinMarks.Find(body, ray, 250f, 14f, false);
+					var beam = kyuubi ? HiraishinMarks.AimedPoint(body, ray, KyuubiMode.KyuubiStaticValues.blinkRange) : HiraishinMarks.Find(body, ray, MinatoStaticValues.markShownRange, MinatoStaticValues.jumpAngle, false);
 					if (beam.Valid)
 					{
 						aim = kyuubi ? Aim.Blink : Aim.OutOfReach;
@@ -169,7 +169,7 @@ namespace MinatoMod.Survivors.Minato.Components
 		{
 			// Beyond 250 no marker is made or refreshed, so it goes unseen and the sweep removes
 			// it.
-			if (Vector3.Distance(origin, point) > 250f)
+			if (Vector3.Distance(origin, point) > MinatoStaticValues.markShownRange)
 			{
 				return;
 			}
@@ -185,7 +185,7 @@ namespace MinatoMod.Survivors.Minato.Components
 			marker.seen = true;
 			// Full colour only within 90 and in line of sight; anything else is drawn dimmed and
 			// smaller.
-			var live = Vector3.Distance(origin, point) <= 90f && HiraishinMarks.InSight(origin, point);
+			var live = Vector3.Distance(origin, point) <= MinatoStaticValues.jumpRange && HiraishinMarks.InSight(origin, point);
 			for (var i = 0; i < marker.particles.Length; i++)
 			{
 				var main = marker.particles[i].main;

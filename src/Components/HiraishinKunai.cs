@@ -35,7 +35,7 @@ namespace MinatoMod.Survivors.Minato.Components
         {
             // A mark counts as flying for at most four seconds after spawning, and only while it
             // moved within the last 0.12 seconds.
-            get { return !strike && Time.time - movedAt < 0.12f && Time.time - bornAt < 4f; }
+            get { return !strike && Time.time - movedAt < 0.12f && Time.time - bornAt < MinatoStaticValues.kunaiFlightTime; }
         }
 
         // A mark to be called to; a strike kunai isn't one.
@@ -204,7 +204,7 @@ namespace MinatoMod.Survivors.Minato.Components
             if (stuck)
             {
                 // A stuck mark lasts thirty seconds.
-                if (Time.time - stuckAt > 30f)
+                if (Time.time - stuckAt > MinatoStaticValues.kunaiLifetime)
                 {
                     Destroy(gameObject);
                 }
@@ -219,7 +219,7 @@ namespace MinatoMod.Survivors.Minato.Components
 
             // After 90 units of straight flight, gravity is added by hand; 90 is squared to
             // compare with the squared distance.
-            if (!dropping && (transform.position - start).sqrMagnitude >= 90f * 90f && rigidBody)
+            if (!dropping && (transform.position - start).sqrMagnitude >= MinatoStaticValues.kunaiReach * MinatoStaticValues.kunaiReach && rigidBody)
             {
                 dropping = true;
             }
@@ -246,7 +246,7 @@ namespace MinatoMod.Survivors.Minato.Components
 
             List<HiraishinKunai> mine = all.Where(kunai => kunai && kunai.Owner == owner && kunai.IsMark).OrderBy(kunai => kunai.bornAt).ToList();
             // Sorted oldest first, so with eleven marks the three oldest go and eight remain.
-            for (int i = 0; i < mine.Count - 8; i++)
+            for (int i = 0; i < mine.Count - MinatoStaticValues.maxKunai; i++)
             {
                 Destroy(mine[i].gameObject);
             }

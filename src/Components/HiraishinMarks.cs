@@ -32,7 +32,7 @@ namespace MinatoMod.Survivors.Minato.Components
                 // stacks there were.
                 enemy.ClearTimedBuffs(MinatoBuffs.markBuff);
                 if (minato && minato.skillLocator)
-                    minato.skillLocator.DeductCooldownFromAllSkillsServer(1f);
+                    minato.skillLocator.DeductCooldownFromAllSkillsServer(MinatoStaticValues.markSpentCooldown);
             }
             SealRelease.Begin(minato, enemy, seals + extra, source);
             MinatoKizuna.Arrived(minato, enemy, seals);
@@ -75,7 +75,7 @@ namespace MinatoMod.Survivors.Minato.Components
                 body.ClearTimedBuffs(MinatoBuffs.markBuff);
             }
             if (seals > 0 && minato && minato.skillLocator)
-                minato.skillLocator.DeductCooldownFromAllSkillsServer(1f);
+                minato.skillLocator.DeductCooldownFromAllSkillsServer(MinatoStaticValues.markSpentCooldown);
             // Counted even when no stacks were found, with zero.
             SealStats.Count("Rasengan", seals);
             if (enemy)
@@ -120,13 +120,13 @@ namespace MinatoMod.Survivors.Minato.Components
             HiraishinTarget target = new HiraishinTarget();
             if (!body || KyuubiContent.IsExhausted(body))
                 return target;
-            GameObject obj = body.gameObject;
+            GameObject owner = body.gameObject;
             // Ties in bornAt go to the later kunai in the list, since only strictly older ones are
             // skipped.
             float born = float.NegativeInfinity;
             foreach (HiraishinKunai kunai in HiraishinKunai.all)
             {
-                if (!kunai || kunai.Owner != obj || !kunai.Flying || kunai.bornAt < born)
+                if (!kunai || kunai.Owner != owner || !kunai.Flying || kunai.bornAt < born)
                     continue;
                 if ((kunai.transform.position - body.corePosition).sqrMagnitude > range * range)
                     continue;
@@ -145,10 +145,10 @@ namespace MinatoMod.Survivors.Minato.Components
             // "best" starts at the max cone and only shrinks, so each later pass must beat the
             // angle of the target picked before it.
             float best = angle;
-            GameObject obj = body.gameObject;
+            GameObject owner = body.gameObject;
             foreach (HiraishinKunai kunai in HiraishinKunai.all)
             {
-                if (!kunai || kunai.Owner != obj || !kunai.IsMark)
+                if (!kunai || kunai.Owner != owner || !kunai.IsMark)
                     continue;
                 Vector3 delta = kunai.transform.position - aim.origin;
                 float distance = delta.magnitude;
@@ -173,7 +173,7 @@ namespace MinatoMod.Survivors.Minato.Components
                 maxAngleFilter = angle
             };
             search.RefreshCandidates();
-            search.FilterOutGameObject(obj);
+            search.FilterOutGameObject(owner);
             foreach (HurtBox hurtBox in search.GetResults())
             {
                 if (!hurtBox || !hurtBox.healthComponent || !hurtBox.healthComponent.alive
@@ -391,11 +391,11 @@ namespace MinatoMod.Survivors.Minato.Components
             // The landing sits 0.6 back from the kunai toward the caller, or straight above it
             // when the caller is already on the kunai.
             Vector3 onto = delta.sqrMagnitude > 0.01f ? -delta.normalized : Vector3.up;
-            Vector3 aim = kunai + onto * 0.6f;
-            if (Physics.Raycast(aim + Vector3.up * 0.5f, Vector3.down, out RaycastHit floor, 1.2f,
+            Vector3 landing = kunai + onto * 0.6f;
+            if (Physics.Raycast(landing + Vector3.up * 0.5f, Vector3.down, out RaycastHit floor, 1.2f,
                     LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
-                aim = floor.point;
-            return Fit(self, aim, kunai + onto * 0.3f);
+                landing = floor.point;
+            return Fit(self, landing, kunai + onto * 0.3f);
         }
 
         private static readonly Collider[] overlaps = new Collider[16];
@@ -430,16 +430,16 @@ namespace MinatoMod.Survivors.Minato.Components
             {
                 if (!Overlaps(feet, radius, height))
                     break;
-                int hit_count = Physics.OverlapCapsuleNonAlloc(feet + Vector3.up * radius,
+                int hitCount = Physics.OverlapCapsuleNonAlloc(feet + Vector3.up * radius,
                     feet + Vector3.up * (height - radius), radius, overlaps, walls, QueryTriggerInteraction.Ignore);
                 Vector3 shove = Vector3.zero;
-                for (int i = 0; i < hit_count; i++)
+                for (int i = 0; i < hitCount; i++)
                 {
                     Collider other = overlaps[i];
                     if (Physics.ComputePenetration(hull, feet + hullOffset, hull.transform.rotation,
                             other, other.transform.position, other.transform.rotation,
-                            out Vector3 out_direction, out float out_distance))
-                        shove += out_direction * (out_distance + 0.06f);
+                            out Vector3 direction, out float depth))
+                        shove += direction * (depth + 0.06f);
                 }
                 if (shove.sqrMagnitude < 0.0001f)
                     break;

@@ -169,18 +169,18 @@ namespace MinatoMod.Survivors.Minato.Components
                 // The end neighbours are clamped to the first and last samples, so the spline
                 // still passes through every sample at the ends.
                 Sample p0 = samples[Mathf.Max(i - 1, 0)];
-                Sample a = samples[i];
-                Sample b = samples[i + 1];
-                Sample p2 = samples[Mathf.Min(i + 2, samples.Count - 1)];
+                Sample p1 = samples[i];
+                Sample p2 = samples[i + 1];
+                Sample p3 = samples[Mathf.Min(i + 2, samples.Count - 1)];
                 // Each segment emits t = 0, 0.25, 0.5 and 0.75. The last sample is added once
                 // afterwards to close the strip.
                 for (int s = 0; s < subdivisions; s++)
                 {
                     float t = (float)s / subdivisions;
                     AddPair(
-                        CatmullRom(p0.bottom, a.bottom, b.bottom, p2.bottom, t),
-                        CatmullRom(p0.top, a.top, b.top, p2.top, t),
-                        Mathf.Lerp(a.time, b.time, t),
+                        CatmullRom(p0.bottom, p1.bottom, p2.bottom, p3.bottom, t),
+                        CatmullRom(p0.top, p1.top, p2.top, p3.top, t),
+                        Mathf.Lerp(p1.time, p2.time, t),
                         now);
                 }
             }

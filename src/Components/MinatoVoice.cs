@@ -61,10 +61,9 @@ namespace MinatoMod.Survivors.Minato.Components
 			}
 			lastHealth = now;
 			var gauge = Survivors.Minato.KyuubiMode.KyuubiContent.gaugeBuff ? body.GetBuffCount(Survivors.Minato.KyuubiMode.KyuubiContent.gaugeBuff) : 0;
-			var threshold = 25f;
 			// The line plays only on the frame the gauge rises past 25, not in the first 5 s, and
 			// at most once per 30 s.
-			if (!Survivors.Minato.KyuubiMode.KyuubiContent.IsTransformed(body) && time - born > settleTime && lastGauge < threshold && gauge >= threshold && time - lastReady > readyCooldown)
+			if (!Survivors.Minato.KyuubiMode.KyuubiContent.IsTransformed(body) && time - born > settleTime && lastGauge < KyuubiMode.KyuubiStaticValues.enterThreshold && gauge >= KyuubiMode.KyuubiStaticValues.enterThreshold && time - lastReady > readyCooldown)
 			{
 				lastReady = time;
 				Modules.StormVoice.Say(gameObject, MinatoVoiceLines.AwakenReady, 1f, false);

@@ -52,8 +52,8 @@ namespace MinatoMod.Survivors.Minato.Components
             }
 
             // The 0.1° test decides whether the target counts as upright.
-            bool uprighted = Quaternion.Angle(target, Quaternion.identity) < 0.1f;
-            if (!tilted && uprighted)
+            bool targetUpright = Quaternion.Angle(target, Quaternion.identity) < 0.1f;
+            if (!tilted && targetUpright)
             {
                 return;
             }
@@ -61,7 +61,7 @@ namespace MinatoMod.Survivors.Minato.Components
             // Frame-rate-independent easing. At 60 fps each frame covers about 21% of the
             // remaining angle.
             current = Quaternion.Slerp(current, target, 1f - Mathf.Exp(-easeRate * Time.deltaTime));
-            if (uprighted && Quaternion.Angle(current, Quaternion.identity) < 0.5f)
+            if (targetUpright && Quaternion.Angle(current, Quaternion.identity) < 0.5f)
             {
                 // Near upright it snaps to exact identity and stops. From then on the model's own
                 // placement is left untouched.

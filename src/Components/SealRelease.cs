@@ -23,17 +23,16 @@ namespace MinatoMod.Survivors.Minato.Components
 			{
 				return;
 			}
+			var release = minato.gameObject.AddComponent<SealRelease>();
+			release.minato = minato;
+			release.victim = enemy.healthComponent;
+			release.source = source;
+			release.total = seals;
 			// All cuts land within this span.
-			var spread = 0.3f;
-			var part = minato.gameObject.AddComponent<SealRelease>();
-			part.minato = minato;
-			part.victim = enemy.healthComponent;
-			part.source = source;
-			part.total = seals;
 			// Example: 4 seals give an interval of 0.1, so cuts land at 0, 0.1, 0.2 and 0.3 s.
-			part.interval = seals > 1 ? spread / (seals - 1) : 0f;
+			release.interval = seals > 1 ? MinatoStaticValues.sealReleaseTime / (seals - 1) : 0f;
 			// The first cut lands at once; a single seal finishes right here.
-			part.Cut();
+			release.Cut();
 		}
 
 		private void FixedUpdate()
@@ -73,9 +72,9 @@ namespace MinatoMod.Survivors.Minato.Components
 			{
 				attacker = minato.gameObject,
 				inflictor = minato.gameObject,
-				damage = 0.8f * minato.damage,
+				damage = MinatoStaticValues.sealCutDamageCoefficient * minato.damage,
 				crit = minato.RollCrit(),
-				procCoefficient = 1f,
+				procCoefficient = MinatoStaticValues.sealCutProcCoefficient,
 				position = point,
 				force = Vector3.zero,
 				damageColorIndex = DamageColorIndex.Default,
@@ -87,7 +86,7 @@ namespace MinatoMod.Survivors.Minato.Components
 			GlobalEventManager.instance.OnHitEnemy(info, victim.gameObject);
 			GlobalEventManager.instance.OnHitAll(info, victim.gameObject);
 			// Show about eight of the cuts, however many seals there are.
-			var every = Mathf.Max(1, Mathf.CeilToInt(total / 8f));
+			var every = Mathf.Max(1, Mathf.CeilToInt(total / (float)MinatoStaticValues.sealCutsShown));
 			if (index % every != 0)
 			{
 				return;

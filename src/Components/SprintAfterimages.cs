@@ -43,8 +43,8 @@ namespace MinatoMod.Survivors.Minato.Components
             }
             // The spawn interval is 0.16 s and each image lasts 0.28 s, so about two overlap at a
             // time.
-            next = Time.time + 0.16f;
-            Afterimage.Spawn(gameObject, rim, fill, 0.28f);
+            next = Time.time + MinatoStaticValues.sprintAfterimageInterval;
+            Afterimage.Spawn(gameObject, rim, fill, MinatoStaticValues.sprintAfterimageLifetime);
         }
     }
 }

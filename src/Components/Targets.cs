@@ -15,7 +15,7 @@ namespace MinatoMod.Survivors.Minato.Components
             foreach (Collider collider in Physics.OverlapSphere(point, radius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
             {
                 HurtBox box = collider.GetComponent<HurtBox>();
-                if ((bool)box && box.healthComponent && box.healthComponent.alive && box.healthComponent != own
+                if (box && box.healthComponent && box.healthComponent.alive && box.healthComponent != own
                     && FriendlyFireManager.ShouldDirectHitProceed(box.healthComponent, team))
                 {
                     return true;
