@@ -21,7 +21,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
             // The lunge is spread over the first 30% of the attack; for a 0.5 s attack that is
             // 0.15 s.
-            float lungeSeconds = duration * 0.3f;
+            float lungeSeconds = duration * MinatoStaticValues.airFollowPercentTime;
             bool lunging = lunge != Vector3.zero && stopwatch < lungeSeconds;
 
             if (lunging)
@@ -30,7 +30,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 // the end of the window.
                 motor.rootMotion += lunge * (Time.fixedDeltaTime / lungeSeconds);
             }
-            else if (!chain || !chain.Striking(0.6f))
+            else if (!chain || !chain.Striking(MinatoStaticValues.airHoldTime))
             {
                 return;
             }
@@ -38,7 +38,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             Vector3 velocity = motor.velocity;
             // While lunging, falling stops completely; during a strike the fall speed is capped at
             // 2 units per second.
-            velocity.y = Mathf.Max(velocity.y, lunging ? 0.0f : -2.0f);
+            velocity.y = Mathf.Max(velocity.y, lunging ? 0.0f : -MinatoStaticValues.airFallSpeed);
             motor.velocity = velocity;
         }
     }

@@ -14,8 +14,8 @@ namespace MinatoMod.Survivors.Minato.SkillStates
     // with a short lockout so rapid clicks throw once each
     public class HiraishinCast : BaseSkillState
     {
-        protected virtual float Range => 90f;
-        protected virtual float Angle => 14f;
+        protected virtual float Range => MinatoStaticValues.jumpRange;
+        protected virtual float Angle => MinatoStaticValues.jumpAngle;
         protected virtual bool Throws => true;
 
         private const float throwLockout = 0.35f;
@@ -79,7 +79,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         protected float duration;
 
         protected virtual GameObject Projectile => MinatoAssets.kunaiProjectile;
-        protected virtual float DamageCoefficient => 2f;
+        protected virtual float DamageCoefficient => MinatoStaticValues.kunaiDamageCoefficient;
         private const float releaseShare = 0.3f;
         private bool thrown;
 
@@ -87,7 +87,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         {
             base.OnEnter();
             // At attack speed 1 the throw lasts 0.28 s; at 2 it lasts 0.14 s.
-            duration = 0.28f / attackSpeedStat;
+            duration = MinatoStaticValues.throwDuration / attackSpeedStat;
             string gesture = isGrounded ? "KunaiThrow" : "AirKunaiThrow";
             PlayCrossfade("Gesture, Override", gesture, "ThrowBomb.playbackRate", duration, 0.05f);
             Util.PlaySound(MinatoSounds.kunaiThrow, gameObject);

@@ -21,9 +21,9 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 teamIndex = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.Player,
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = core,
-                radius = 5f,
+                radius = MinatoStaticValues.arrivalBurstRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 1.5f * body.damage,
+                baseDamage = MinatoStaticValues.arrivalBurstDamageCoefficient * body.damage,
                 baseForce = 600f,
                 bonusForce = Vector3.up * 200f,
                 crit = body.RollCrit(),
@@ -36,7 +36,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
             // The seal effect sits 0.05 above the feet so it does not clip into the ground, and
             // its scale matches the 5 radius of the blast.
-            Seal(feet, 5f, true);
+            Seal(feet, MinatoStaticValues.arrivalBurstRadius, true);
 
             ShakeEmitter.CreateSimpleShakeEmitter(core,
                 new Wave { amplitude = 1.2f, frequency = 30f, cycleOffset = 0f }, 0.15f, 12f, true);

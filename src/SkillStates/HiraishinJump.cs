@@ -125,8 +125,8 @@ public class HiraishinJump : BaseSkillState
         // Buffs are server-owned; adding them on clients would not replicate.
         if (NetworkServer.active)
         {
-            characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, 0.25f);
-            characterBody.AddTimedBuff(MinatoBuffs.flashBuff, 1.5f);
+            characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, MinatoStaticValues.jumpInvulnerability);
+            characterBody.AddTimedBuff(MinatoBuffs.flashBuff, MinatoStaticValues.flashDuration);
         }
 
         Afterimage.Spawn(gameObject, afterimageRim, afterimageFill, 0.5f);
@@ -156,7 +156,7 @@ public class HiraishinJump : BaseSkillState
         base.FixedUpdate();
 
         // The blink lands 0.06 s in, after the flash and afterimage are shown at the start point.
-        if (!blinked && fixedAge >= 0.06f) Blink();
+        if (!blinked && fixedAge >= MinatoStaticValues.jumpBlinkTime) Blink();
 
         // Facing is forced every tick after the blink so turning input cannot swing you off it.
         if (blinked && characterDirection && facing.sqrMagnitude > 0.01f) characterDirection.forward = facing;
@@ -177,12 +177,12 @@ public class HiraishinJump : BaseSkillState
             characterMotor.moveDirection = Vector3.zero;
             // After a catch you fly along the kunai at 24 units/s; otherwise you are pinned in
             // place.
-            characterMotor.velocity = catching && blinked ? carry * 24f : Vector3.zero;
+            characterMotor.velocity = catching && blinked ? carry * MinatoStaticValues.catchCarrySpeed : Vector3.zero;
         }
 
         // Lasts at most 0.3 s; a cancel is honored only after the blink and 0.14 s, so the arrival
         // strike always fires.
-        if (fixedAge >= 0.3f || (blinked && fixedAge >= 0.14f && SkillCancel.Requested(skillLocator, inputBank, true)))
+        if (fixedAge >= MinatoStaticValues.jumpDuration || (blinked && fixedAge >= 0.14f && SkillCancel.Requested(skillLocator, inputBank, true)))
         {
             outer.SetNextStateToMain();
         }
@@ -196,8 +196,7 @@ public class HiraishinJump : BaseSkillState
         {
             // Destination is at the feet; SetPosition takes the transform, so add the
             // transform-to-feet offset.
-            var offset = destination + (transform.position - characterBody.footPosition);
-            characterMotor.Motor.SetPosition(offset, true);
+            characterMotor.Motor.SetPosition(destination + (transform.position - characterBody.footPosition), true);
             characterMotor.velocity = KeepsMomentum && !catching ? momentum : Vector3.zero;
             // Ungrounding lets an upward carry (over 0.5 up) or a catch leave the ground instead
             // of being snapped down.
@@ -270,9 +269,9 @@ public class HiraishinJump : BaseSkillState
             teamIndex = GetTeam(),
             attackerFiltering = AttackerFiltering.NeverHitSelf,
             position = point,
-            radius = 3f,
+            radius = MinatoStaticValues.arrivalCutRadius,
             falloffModel = BlastAttack.FalloffModel.None,
-            baseDamage = 2.5f * damageStat,
+            baseDamage = MinatoStaticValues.arrivalCutDamageCoefficient * damageStat,
             baseForce = 300f,
             crit = RollCrit(),
             damageType = DamageTypeCombo.GenericUtility,

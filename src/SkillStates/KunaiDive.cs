@@ -26,8 +26,8 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         float nextImage;
 
         protected virtual bool Golden => false;
-        protected virtual float DamageCoefficient => 4.0f;
-        protected virtual float Radius => 6.0f;
+        protected virtual float DamageCoefficient => MinatoStaticValues.diveDamageCoefficient;
+        protected virtual float Radius => MinatoStaticValues.diveRadius;
 
         static readonly Color rim = new Color(2.2f, 1.8f, 0.6f, 1.0f);
         static readonly Color fill = new Color(0.22f, 0.18f, 0.05f, 0.3f);
@@ -127,13 +127,13 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             }
 
             // Speed is reset every tick so gravity and other forces cannot bend the dive.
-            characterMotor.velocity = direction * 42.0f;
+            characterMotor.velocity = direction * MinatoStaticValues.diveSpeed;
 
             // The 0.2 second grace stops a dive started on the ground from landing at once; the
             // two second cap ends a dive that never hits anything.
             if ((grounded && base.fixedAge > 0.2f)
                 || Targets.EnemyNear(gameObject, base.GetTeam(), characterBody.footPosition, contactRadius)
-                || base.fixedAge > 2.0f)
+                || base.fixedAge > MinatoStaticValues.diveMaxDuration)
             {
                 Land();
             }
@@ -232,7 +232,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             // linger.
             if (!landed)
             {
-                PlayCrossfade("FullBody, Override", "BufferEmpty", startDuration);
+                PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             }
 
             KunaiTrail.Stop(gameObject);

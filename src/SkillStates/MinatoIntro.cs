@@ -224,12 +224,11 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
             HiraishinArrival.Seal(feet, 4.5f, false);
 
-            // The fill alpha reuses the kunaiFall value, 0.45.
             Afterimage.Spawn(gameObject, new Color(2.6f, 2.0f, 0.5f, 1.0f),
-                new Color(0.3f, 0.24f, 0.05f, kunaiFall), 0.6f);
+                new Color(0.3f, 0.24f, 0.05f, 0.45f), 0.6f);
 
             PlayCrossfade("FullBody, Override", "HiraishinLand", "Roll.playbackRate",
-                0.5f, 0.02f);
+                landDuration, 0.02f);
 
             Util.PlaySound(MinatoSounds.blinkIn, gameObject);
 

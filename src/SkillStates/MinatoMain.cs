@@ -164,7 +164,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 // give a ledge hop up and over.
                 if (holding && upward && FindWall(shinHeight, into, out hit))
                 {
-                    float lift = Mathf.Max(9.0f, ClimbSpeed());
+                    float lift = Mathf.Max(MinatoStaticValues.climbLedgeBoost, ClimbSpeed());
                     characterMotor.velocity = Vector3.up * lift + into * base.characterBody.moveSpeed * ledgeForwardCoefficient;
                 }
             }
@@ -214,12 +214,12 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
         float ClimbSpeed()
         {
-            if (!base.characterBody) return this.moveSpeedStat * 1.25f;
+            if (!base.characterBody) return this.moveSpeedStat * MinatoStaticValues.climbSpeedCoefficient;
             float baseSpeed = base.characterBody.moveSpeed;
             // Uses sprint speed even when not sprinting, so climbing always moves at 1.25 times
             // sprint speed.
             if (!base.characterBody.isSprinting) baseSpeed *= base.characterBody.sprintingSpeedMultiplier;
-            return baseSpeed * 1.25f;
+            return baseSpeed * MinatoStaticValues.climbSpeedCoefficient;
         }
 
         void StopClimbing()
@@ -378,7 +378,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             Vector3 origin = base.characterBody.footPosition + Vector3.up * height;
             // Reaches 0.6 units past the capsule edge; walls whose normal is 0.6 or more up or
             // down count as floor or ceiling.
-            float reach = characterMotor.capsuleRadius + maxWallNormalUp;
+            float reach = characterMotor.capsuleRadius + MinatoStaticValues.climbWallDistance;
 
             return Physics.Raycast(origin, direction.normalized, out hit, reach,
                 LayerIndex.world.mask, QueryTriggerInteraction.Ignore)
@@ -439,7 +439,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         void UpdateWallAnimation()
         {
             Animator animator = base.modelAnimator;
-            bool moving = wallVelocity.magnitude > 0.5f;
+            bool moving = wallVelocity.magnitude > stillSpeed;
 
             string state = null;
             if (climbing)

@@ -42,7 +42,7 @@ public class MinatoPrimary : BaseSkillState, SteppedSkillDef.IStepSetter
         // Aerial: looking down starts the dive, once per airtime.
         var chain = AirChain.Get(gameObject);
         // The dive is spent once per airtime; while spent, looking down gives another air blow.
-        if (!chain.spent && AirChain.LookingDown(GetAimRay().direction, 35f))
+        if (!chain.spent && AirChain.LookingDown(GetAimRay().direction, MinatoStaticValues.diveAimAngle))
         {
             chain.spent = true;
             // The dive runs on the Body machine.
@@ -266,7 +266,7 @@ internal static class FlashStep
             searchDirection = aim.direction,
             sortMode = BullseyeSearch.SortMode.Angle,
             maxDistanceFilter = 22f,
-            maxAngleFilter = 30f,
+            maxAngleFilter = MinatoStaticValues.flashStepAngle,
         };
         search.RefreshCandidates();
         search.FilterOutGameObject(body.gameObject);
@@ -280,13 +280,13 @@ internal static class FlashStep
         float gap = toTarget.magnitude - targetBody.radius;
         // The gap runs surface to your core: under 4 you are already close, over 16 is out of step
         // range.
-        if (gap < 4f || gap > 16f) return false;
+        if (gap < MinatoStaticValues.flashStepMinDistance || gap > MinatoStaticValues.flashStepRange) return false;
         // On the ground a target over 3 units higher or lower is refused.
         if (motor.isGrounded && Mathf.Abs(toTarget.y) > 3f) return false;
 
         var direction = toTarget / toTarget.magnitude;
         // You stand 1.4 units outside the target's radius along the line to it.
-        var stand = targetBody.corePosition - direction * (targetBody.radius + 1.4f);
+        var stand = targetBody.corePosition - direction * (targetBody.radius + MinatoStaticValues.flashStepStop);
         var offset = body.footPosition - body.corePosition;
         to = stand + offset;
 
@@ -329,7 +329,7 @@ internal static class FlashStep
             Afterimage.SpawnAt(bodyObject, from, model.rotation, rim, fill, 0.3f);
         }
 
-        var lift = Vector3.up * 1f;
+        var lift = Vector3.up;
         FlashStreak.Create(from + lift, to + lift, 0.35f, 0.22f, golden);
 
         if (MinatoAssets.flashEffect)
@@ -373,7 +373,7 @@ public class KunaiBlow : MultiBlow
         procCoefficient = 1f;
         pushForce = final ? 0f : 300f;
         // Knocks back along flat facing; when facing is near vertical it uses world forward.
-        bonusForce = final ? (Vector3.ProjectOnPlane((characterDirection ? characterDirection.forward : transform.forward), Vector3.up)is { sqrMagnitude: > 0.0001f } h ? h.normalized : Vector3.forward) * 700f : Vector3.zero;
+        bonusForce = final ? (Vector3.ProjectOnPlane((characterDirection ? characterDirection.forward : transform.forward), Vector3.up)is { sqrMagnitude: > 0.0001f } h ? h.normalized : Vector3.forward) * MinatoStaticValues.finisherForce : Vector3.zero;
         baseDuration = MinatoStaticValues.comboDurations[step];
         earlyExitPercentTime = def.earlyExit;
         hitStopDuration = final ? 0.06f : 0.04f;
@@ -416,15 +416,15 @@ public class KunaiBlow : MultiBlow
 
         // The lean-in runs until 0.1 past the attack start, never under 0.1 of duration.
         float t = duration * Mathf.Max(0.1f, attackStartPercentTime + 0.1f);
-        float step = MinatoStaticValues.comboSteps[this.step] * Mathf.Clamp01(stopwatch / t);
+        float lean = MinatoStaticValues.comboSteps[step] * Mathf.Clamp01(stopwatch / t);
 
         // Only the increase since last tick is added as root motion, so the total lean equals
         // comboSteps.
-        if (step <= stepped) return;
+        if (lean <= stepped) return;
         var forward = characterDirection ? characterDirection.forward : transform.forward;
         forward.y = 0f;
-        characterMotor.rootMotion += forward.normalized * (step - stepped);
-        stepped = step;
+        characterMotor.rootMotion += forward.normalized * (lean - stepped);
+        stepped = lean;
     }
 }
 
@@ -450,7 +450,7 @@ public class AirKunai : MultiBlow
         damageType = DamageTypeCombo.GenericPrimary;
         windowStarts = def.starts;
         windowEnds = def.ends;
-        windowDamage = Enumerable.Repeat(1.1f, def.starts.Length).ToArray();
+        windowDamage = Enumerable.Repeat(MinatoStaticValues.airDamageCoefficient, def.starts.Length).ToArray();
         procCoefficient = 1f;
         pushForce = 250f;
         bonusForce = Vector3.zero;
@@ -473,7 +473,7 @@ public class AirKunai : MultiBlow
         if (isAuthority)
         {
             // A flash step already moved you in: no lunge on top of it.
-            lunge = flashStepped ? Vector3.zero : AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), 10f, 25f, 2f, 5f);
+            lunge = flashStepped ? Vector3.zero : AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), MinatoStaticValues.airFollowRange, MinatoStaticValues.airFollowAngle, MinatoStaticValues.airFollowStop, MinatoStaticValues.airFollowMax);
             chain = AirChain.Get(gameObject);
         }
     }

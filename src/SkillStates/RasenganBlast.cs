@@ -25,7 +25,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 radius = radius,
                 falloffModel = BlastAttack.FalloffModel.None,
                 baseDamage = damage,
-                baseForce = 900f,
+                baseForce = MinatoStaticValues.rasenganForce,
                 bonusForce = Vector3.up * lift,
                 crit = crit,
                 damageType = combo,

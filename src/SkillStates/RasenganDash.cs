@@ -25,8 +25,8 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         RasenganCast cast;
         Transform palm;
 
-        protected virtual float DamageCoefficient => 5f;
-        protected virtual float Radius => 5f;
+        protected virtual float DamageCoefficient => MinatoStaticValues.rasenganDamageCoefficient;
+        protected virtual float Radius => MinatoStaticValues.rasenganRadius;
 
         public override void OnEnter()
         {
@@ -55,7 +55,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
                 // Ungrounds only above liftOff (0.1), so a roughly level dash stays on the ground.
                 if (characterMotor && direction.y > liftOff)
-                    characterMotor.Motor.ForceUnground(liftOff);
+                    characterMotor.Motor.ForceUnground(0.1f);
             }
 
             // Runs on every peer from the deserialized values, so the flight pose matches
@@ -101,10 +101,10 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 characterMotor.moveDirection = Vector3.zero;
                 // Speed is fixed at 44 and rewritten every tick, so gravity and input have no
                 // effect during the dash.
-                characterMotor.velocity = direction * 44f;
+                characterMotor.velocity = direction * MinatoStaticValues.rasenganDashSpeed;
             }
 
-            Vector3 wristPoint = palm ? palm.position : characterBody.corePosition + direction;
+            Vector3 palmPoint = palm ? palm.position : characterBody.corePosition + direction;
             Vector3 farPoint = characterBody.corePosition + direction * thrustReach;
 
             // The world is checked before enemies, so touching a wall bursts at the wall point
@@ -116,7 +116,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             }
             // Contact is tested at both the palm and a point ahead of the core, so a missing palm
             // still has a probe.
-            if (Targets.EnemyNear(gameObject, GetTeam(), wristPoint, contactRadius)
+            if (Targets.EnemyNear(gameObject, GetTeam(), palmPoint, contactRadius)
                 || Targets.EnemyNear(gameObject, GetTeam(), farPoint, contactRadius))
             {
                 Burst(farPoint, onEnemy: true);
@@ -124,14 +124,14 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             }
 
             // At 44 units per second, this caps travel at about 12 units before the burst.
-            if (fixedAge >= 0.27272728f) Burst(farPoint, onEnemy: false);
+            if (fixedAge >= MinatoStaticValues.rasenganDashDistance / MinatoStaticValues.rasenganDashSpeed) Burst(farPoint, onEnemy: false);
         }
 
         bool TouchesWorld(out Vector3 point)
         {
             // Reach is one tick of travel plus the sphere radius. At a 0.02 s step that is 0.88 +
             // 0.5 = 1.38.
-            float reach = 44f * Time.fixedDeltaTime + 0.5f;
+            float reach = MinatoStaticValues.rasenganDashSpeed * Time.fixedDeltaTime + 0.5f;
             RaycastHit hit;
             if (Physics.SphereCast(characterBody.corePosition, 0.5f, direction, out hit, reach,
                 LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
@@ -152,14 +152,14 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         {
             burst = true;
 
-            // Keeps 10% of the velocity. The factor reuses the liftOff value.
-            if (characterMotor) characterMotor.velocity *= liftOff;
+            // Keeps 10% of the velocity.
+            if (characterMotor) characterMotor.velocity *= 0.1f;
 
             PlayCrossfade("FullBody, Override", onEnemy ? "RasenganHit" : "RasenganMiss", "Roll.playbackRate", 0.7f, 0.04f);
 
             // Reached only on the authority, so the blast fires once.
             RasenganBlast.Fire(gameObject, GetTeam(), DamageCoefficient * damageStat, RollCrit(), position, Radius,
-                lift: onEnemy ? 1800f : 270f, arrival: false);
+                lift: onEnemy ? MinatoStaticValues.rasenganLaunchForce : 270f, arrival: false);
 
             // Clearing here drops the orb at once, rather than waiting for the cast to notice the
             // state change.

@@ -15,7 +15,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         RasenganCast cast;
         float formTime;
 
-        protected virtual float OrbScale => 1.3f;
+        protected virtual float OrbScale => MinatoStaticValues.rasenganOrbScale;
         protected virtual GameObject OrbPrefab => MinatoAssets.rasenganOrbPrefab;
 
         public override void OnEnter()
@@ -29,12 +29,12 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             {
                 // Only the authority picks the target. It alone decides between strike and dash,
                 // and it is the only peer that reads the target.
-                target = HiraishinMarks.Find(characterBody, GetAimRay(), 90f, 14f, false);
+                target = HiraishinMarks.Find(characterBody, GetAimRay(), MinatoStaticValues.rasenganMarkRange, MinatoStaticValues.rasenganMarkAngle, false);
                 SkillCancel.CancelCombo(gameObject);
             }
 
             // Scales with attack speed: at 2.0, forming takes 0.11 s.
-            formTime = 0.22f / attackSpeedStat;
+            formTime = MinatoStaticValues.rasenganFormDuration / attackSpeedStat;
             PlayCrossfade("FullBody, Override", "RasenganForm", "Roll.playbackRate", formTime, 0.05f);
             Util.PlaySound(MinatoSounds.rasenganForm, gameObject);
 
@@ -90,7 +90,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             if (fixedAge >= formTime)
             {
                 // Strike and Dash are virtual, so a subclass can swap in its own variants.
-                outer.SetNextState(target.Valid ? (EntityState)Strike(target) : Dash());
+                outer.SetNextState(target.Valid ? Strike(target) : Dash());
             }
         }
 

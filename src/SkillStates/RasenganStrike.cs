@@ -28,8 +28,8 @@ namespace MinatoMod.Survivors.Minato.SkillStates
         bool blinked;
         float blinkedAt;
 
-        protected virtual float DamageCoefficient => 10f;
-        protected virtual float Radius => 6f;
+        protected virtual float DamageCoefficient => MinatoStaticValues.rasenganMarkDamageCoefficient;
+        protected virtual float Radius => MinatoStaticValues.rasenganMarkRadius;
         protected virtual bool Golden => false;
 
         /// <summary>
@@ -86,8 +86,8 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             {
                 // Buffs are server-side. The 0.35 s invincibility spans the 0.05 s blink and part
                 // of the recovery.
-                characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, 0.35000002f);
-                characterBody.AddTimedBuff(MinatoBuffs.flashBuff, 1.5f);
+                characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, blinkTime + 0.3f);
+                characterBody.AddTimedBuff(MinatoBuffs.flashBuff, MinatoStaticValues.flashDuration);
             }
 
             Afterimage.Spawn(gameObject, new Color(2.4f, 1.9f, 0.6f, 1f), new Color(0.25f, 0.2f, 0.05f, 0.35f), 0.35f);
@@ -146,8 +146,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             {
                 // destination is a foot position. This keeps the root's offset from the feet when
                 // moving.
-                Vector3 body = destination + (transform.position - characterBody.footPosition);
-                characterMotor.Motor.SetPosition(body, true);
+                characterMotor.Motor.SetPosition(destination + (transform.position - characterBody.footPosition), true);
                 characterMotor.velocity = Vector3.zero;
             }
 
@@ -193,16 +192,16 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
             // With Radius 6 and 10 seals this gives 9. The cap of 12 is reached at 20 seals, and
             // the result is never below Radius.
-            float blastRadius = Mathf.Max(Radius, Mathf.Min(12f, Radius + seals * 0.3f));
+            float blastRadius = Mathf.Max(Radius, Mathf.Min(MinatoStaticValues.rasenganSealMaxRadius, Radius + seals * MinatoStaticValues.rasenganSealRadius));
             bool crit = RollCrit();
 
             RasenganBlast.Fire(gameObject, GetTeam(), DamageCoefficient * damageStat, crit, blastPoint,
-                blastRadius, lift: 1800f, arrival: true);
+                blastRadius, lift: MinatoStaticValues.rasenganLaunchForce, arrival: true);
 
             if (seals > 0)
             {
                 // Each seal adds one times base damage.
-                RasenganBlast.FireSeals(gameObject, GetTeam(), seals * 1f * damageStat, crit,
+                RasenganBlast.FireSeals(gameObject, GetTeam(), seals * MinatoStaticValues.rasenganSealDamageCoefficient * damageStat, crit,
                     blastPoint, blastRadius);
             }
 
