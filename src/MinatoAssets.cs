@@ -195,8 +195,8 @@ namespace MinatoMod.Survivors.Minato
             {
                 // At 110 units per second for 4 s, the kunai travels at most 440 units, in a
                 // straight line because gravity is off below.
-                simple.desiredForwardSpeed = 110f;
-                simple.lifetime = 4f;
+                simple.desiredForwardSpeed = MinatoStaticValues.kunaiSpeed;
+                simple.lifetime = MinatoStaticValues.kunaiFlightTime;
                 simple.updateAfterFiring = false;
             }
 
@@ -212,9 +212,9 @@ namespace MinatoMod.Survivors.Minato
                 DamageAPI.AddModdedDamageType(ref damage.damageType, MinatoDamage.mark);
             }
 
-            ProjectileController controllerBase = prefab.GetComponent<ProjectileController>();
+            ProjectileController projectileController = prefab.GetComponent<ProjectileController>();
             // A proc coefficient above zero is required for a kunai hit to write a seal.
-            if (controllerBase) controllerBase.procCoefficient = 1f;
+            if (projectileController) projectileController.procCoefficient = 1f;
 
             // Registered only after every component change, so content gets the finished prefab.
             Content.AddProjectilePrefab(prefab);

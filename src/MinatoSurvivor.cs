@@ -114,8 +114,7 @@ namespace MinatoMod.Survivors.Minato
         {
             base.InitializeCharacter();
 
-            var startVoiceBanks = new[] { "Minato_Voices.bnk", "Minato_Sfx.bnk" };
-            StormVoice.Init(startVoiceBanks);
+            StormVoice.Init(new[] { "Minato_Voices.bnk", "Minato_Sfx.bnk" });
 
             MinatoDamage.Init();
 
@@ -171,10 +170,9 @@ namespace MinatoMod.Survivors.Minato
             if (displayPrefab) displayPrefab.AddComponent<MinatoLobbyVoice>();
 
             // The display prefab may be missing; each entry is checked before the loader is added.
-            var banks = new[] { bodyPrefab, displayPrefab };
-            foreach (var bank in banks)
+            foreach (var prefab in new[] { bodyPrefab, displayPrefab })
             {
-                if (bank) bank.AddComponent<SoundbankLoader>().soundbankStrings = MinatoSounds.soundbanks;
+                if (prefab) prefab.AddComponent<SoundbankLoader>().soundbankStrings = MinatoSounds.soundbanks;
             }
         }
 
@@ -202,9 +200,9 @@ namespace MinatoMod.Survivors.Minato
             // Position and size are divided by the model's lossy scale so the hitbox keeps the
             // same world size. With a model scale of 2, a size of 2.8 becomes a local scale of
             // 1.4.
-            Vector3 worldPos = modelTransform.lossyScale;
-            hitboxTransform.localPosition = new Vector3(localPosition.x / worldPos.x, localPosition.y / worldPos.y, localPosition.z / worldPos.z);
-            hitboxTransform.localScale = new Vector3(size.x / worldPos.x, size.y / worldPos.y, size.z / worldPos.z);
+            Vector3 lossyScale = modelTransform.lossyScale;
+            hitboxTransform.localPosition = new Vector3(localPosition.x / lossyScale.x, localPosition.y / lossyScale.y, localPosition.z / lossyScale.z);
+            hitboxTransform.localScale = new Vector3(size.x / lossyScale.x, size.y / lossyScale.y, size.z / lossyScale.z);
 
             return hitboxTransform;
         }
@@ -282,7 +280,7 @@ namespace MinatoMod.Survivors.Minato
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
 
-                baseRechargeInterval = 5f,
+                baseRechargeInterval = MinatoStaticValues.rasenganCooldown,
                 baseMaxStock = 1,
 
                 isCombatSkill = true,
@@ -308,8 +306,8 @@ namespace MinatoMod.Survivors.Minato
                 activationStateMachineName = "Weapon",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
 
-                baseRechargeInterval = 3f,
-                baseMaxStock = 3,
+                baseRechargeInterval = MinatoStaticValues.kunaiCooldown,
+                baseMaxStock = MinatoStaticValues.kunaiCharges,
                 rechargeStock = 1,
                 // stock is spent by the cast itself, only when a kunai is thrown
                 requiredStock = 0,
@@ -338,7 +336,7 @@ namespace MinatoMod.Survivors.Minato
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.PrioritySkill,
 
-                baseRechargeInterval = 10f,
+                baseRechargeInterval = MinatoStaticValues.senkoCooldown,
                 baseMaxStock = 1,
 
                 isCombatSkill = true,
@@ -373,14 +371,14 @@ namespace MinatoMod.Survivors.Minato
         {
             // The body index is resolved lazily on first use, because the body catalog is only
             // filled after content loading; until then the lookup is retried on every call.
-            if ((int)minatoBodyIndex == -1 && Modules.Characters.CharacterBase<MinatoSurvivor>.instance != null)
+            if (minatoBodyIndex == BodyIndex.None && Modules.Characters.CharacterBase<MinatoSurvivor>.instance != null)
             {
                 minatoBodyIndex = BodyCatalog.FindBodyIndex(Modules.Characters.CharacterBase<MinatoSurvivor>.instance.bodyName);
             }
 
             // A body whose index is still None (-1) never counts, so an unresolved lookup cannot
             // match every unregistered body.
-            return body && (int)body.bodyIndex != -1 && body.bodyIndex == minatoBodyIndex;
+            return body && body.bodyIndex != BodyIndex.None && body.bodyIndex == minatoBodyIndex;
         }
 
         private static void RecalculateStatsAPI_GetStatCoefficients(CharacterBody sender, RecalculateStatsAPI.StatHookEventArgs args)
@@ -390,7 +388,7 @@ namespace MinatoMod.Survivors.Minato
             {
                 // Adds to the reduction term, so stacking with other slows divides speed rather
                 // than subtracting a flat amount.
-                args.moveSpeedReductionMultAdd += 0.18f;
+                args.moveSpeedReductionMultAdd += MinatoStaticValues.comboMoveSlow;
             }
 
             // flash: 30% up on attack and move speed
@@ -398,8 +396,8 @@ namespace MinatoMod.Survivors.Minato
             {
                 // Both bonuses are additive multipliers, so +0.30 stacks with other additive speed
                 // bonuses before the total is applied.
-                args.attackSpeedMultAdd += 0.30f;
-                args.moveSpeedMultAdd += 0.30f;
+                args.attackSpeedMultAdd += MinatoStaticValues.flashAttackSpeed;
+                args.moveSpeedMultAdd += MinatoStaticValues.flashMoveSpeed;
             }
         }
 
@@ -417,7 +415,7 @@ namespace MinatoMod.Survivors.Minato
             if (MinatoDamage.WritesSeal(dmg) && report.victim && report.victim.alive)
             {
                 MinatoKizuna.OwnMark(report.victimBody);
-                report.victimBody.AddTimedBuff(MinatoBuffs.markBuff, 8f);
+                report.victimBody.AddTimedBuff(MinatoBuffs.markBuff, MinatoStaticValues.sealDuration);
             }
 
             // killing primary hits with a force of 700 or 1200 throw the victim back
@@ -426,11 +424,11 @@ namespace MinatoMod.Survivors.Minato
                 // Only hits whose force is within 1 of 700 or 1200 get the extra throw; other
                 // primary hits with a different force, such as the 200 used by thrown kunai, do
                 // not.
-                if (Mathf.Abs(dmg.force.magnitude - 700f) < 1f || Mathf.Abs(dmg.force.magnitude - 1200f) < 1f)
+                if (Mathf.Abs(dmg.force.magnitude - MinatoStaticValues.finisherForce) < 1f || Mathf.Abs(dmg.force.magnitude - KyuubiMode.KyuubiStaticValues.finisherForce) < 1f)
                 {
                     // The force is replaced in direction only: a 700 hit becomes an 1800-strength
                     // push along the same line.
-                    report.victim.TakeDamageForce(dmg.force.normalized * 1800f, true, false);
+                    report.victim.TakeDamageForce(dmg.force.normalized * MinatoStaticValues.finisherKillForce, true, false);
                 }
             }
         }

@@ -77,27 +77,22 @@ namespace MinatoMod.Survivors.Minato
 
             // Chakra Mode
             Modules.Language.Add(prefix + "KYUUBI_NAME", "Nine-Tails Chakra Mode");
-            // The radius and lockout seconds here are literals, not constants. They have to be
-            // kept in step by hand in both languages.
             Modules.Language.Add(prefix + "KYUUBI_DESCRIPTION",
                 $"Arrivals, Senko and kills fill it. From a quarter: <style=cIsUtility>every hit marks</style>, Hiraishin anywhere, allies taken along. " +
-                $"Turn back with X: what's left <style=cIsDamage>seals every enemy</style> within {25f:0}m. Let it run out: <style=cIsHealth>no Hiraishin for {5f:0}s</style>.");
+                $"Turn back with X: what's left <style=cIsDamage>seals every enemy</style> within {KyuubiMode.KyuubiStaticValues.leftoverSealRadius:0}m. Let it run out: <style=cIsHealth>no Hiraishin for {KyuubiMode.KyuubiStaticValues.exhaustionDuration:0}s</style>.");
             Modules.Language.Add(prefix + "KYUUBI_BLOWS_NAME", "Chakra Mode Taijutsu");
-            // This reads KyuubiStaticValues, but the dive numbers are literals.
             Modules.Language.Add(prefix + "KYUUBI_BLOWS_DESCRIPTION",
-                $"<style=cIsUtility>Agile.</style> Blows with the chakra arms, up to <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.comboDamage[3])}%</style>; <style=cIsUtility>every hit marks</style>. Dive: <style=cIsDamage>{P(5.5f)}%</style> in {8f:0}m.");
+                $"<style=cIsUtility>Agile.</style> Blows with the chakra arms, up to <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.comboDamage[3])}%</style>; <style=cIsUtility>every hit marks</style>. Dive: <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.diveDamageCoefficient)}%</style> in {KyuubiMode.KyuubiStaticValues.diveRadius:0}m.");
             Modules.Language.Add(prefix + "KYUUBI_RASENGAN_NAME", "Rasengan");
-            // All four figures are literals. P(7f) prints "700".
             Modules.Language.Add(prefix + "KYUUBI_RASENGAN_DESCRIPTION",
-                $"A bigger Rasengan: <style=cIsDamage>{P(7f)}%</style> in {7f:0}m, or at a mark <style=cIsDamage>{P(13f)}%</style> in {8f:0}m.");
+                $"A bigger Rasengan: <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.rasenganDamageCoefficient)}%</style> in {KyuubiMode.KyuubiStaticValues.rasenganRadius:0}m, or at a mark <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.rasenganMarkDamageCoefficient)}%</style> in {KyuubiMode.KyuubiStaticValues.rasenganMarkRadius:0}m.");
             Modules.Language.Add(prefix + "KYUUBI_HIRAISHIN_NAME", "Golden Hiraishin");
-            // "{3}" is a literal charge count, not kunaiCharges.
             Modules.Language.Add(prefix + "KYUUBI_HIRAISHIN_DESCRIPTION",
-                $"<style=cIsUtility>Appear where you aim</style> (up to {35f:0}m), at a mark or at an ally; allies within {2f:0}m <style=cIsUtility>go with you</style>. " +
-                $"By an enemy, a cut for <style=cIsDamage>{P(2.5f)}%</style>. Every arrival bursts for <style=cIsDamage>{P(3f)}%</style> in {7f:0}m. {3} charges.");
+                $"<style=cIsUtility>Appear where you aim</style> (up to {KyuubiMode.KyuubiStaticValues.blinkRange:0}m), at a mark or at an ally; allies within {KyuubiMode.KyuubiStaticValues.carryRadius:0}m <style=cIsUtility>go with you</style>. " +
+                $"By an enemy, a cut for <style=cIsDamage>{P(MinatoStaticValues.arrivalCutDamageCoefficient)}%</style>. Every arrival bursts for <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.armsDamageCoefficient)}%</style> in {KyuubiMode.KyuubiStaticValues.armsRadius:0}m. {KyuubiMode.KyuubiStaticValues.kunaiCharges} charges.");
             Modules.Language.Add(prefix + "KYUUBI_CLONE_NAME", "Hiraishin: Clone Rasengan");
             Modules.Language.Add(prefix + "KYUUBI_CLONE_DESCRIPTION",
-                $"Throw a chakra kunai: a clone falls on it with a <style=cIsDamage>giant Rasengan</style>, <style=cIsDamage>{P(16f)}%</style> in {11f:0}m, <style=cIsDamage>stunning</style>.");
+                $"Throw a chakra kunai: a clone falls on it with a <style=cIsDamage>giant Rasengan</style>, <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.cloneDamageCoefficient)}%</style> in {KyuubiMode.KyuubiStaticValues.cloneRadius:0}m, <style=cIsDamage>stunning</style>.");
         }
 
         /// <summary>
@@ -155,23 +150,22 @@ namespace MinatoMod.Survivors.Minato
             AddSpanish(prefix + "HUD_BLINK", "DESTELLO");
 
             AddSpanish(prefix + "KYUUBI_NAME", "Modo Chakra del Kyūbi");
-            // These literals must match the English Kyuubi text.
             AddSpanish(prefix + "KYUUBI_DESCRIPTION",
                 $"Lo llenan las llegadas, el Senko y las bajas. Desde un cuarto: <style=cIsUtility>cada golpe marca</style>, Hiraishin a donde apuntes y llevas a tus aliados. " +
-                $"Vuelve con X: lo que quede <style=cIsDamage>sella a cada enemigo</style> a {25f:0} m. Si se agota: <style=cIsHealth>sin Hiraishin {5f:0} s</style>.");
+                $"Vuelve con X: lo que quede <style=cIsDamage>sella a cada enemigo</style> a {KyuubiMode.KyuubiStaticValues.leftoverSealRadius:0} m. Si se agota: <style=cIsHealth>sin Hiraishin {KyuubiMode.KyuubiStaticValues.exhaustionDuration:0} s</style>.");
             AddSpanish(prefix + "KYUUBI_BLOWS_NAME", "Taijutsu del Modo Chakra");
             AddSpanish(prefix + "KYUUBI_BLOWS_DESCRIPTION",
-                $"<style=cIsUtility>Ágil.</style> Golpes con los brazos de chakra, hasta <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.comboDamage[3])}%</style>; <style=cIsUtility>cada golpe marca</style>. Picado: <style=cIsDamage>{P(5.5f)}%</style> en {8f:0} m.");
+                $"<style=cIsUtility>Ágil.</style> Golpes con los brazos de chakra, hasta <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.comboDamage[3])}%</style>; <style=cIsUtility>cada golpe marca</style>. Picado: <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.diveDamageCoefficient)}%</style> en {KyuubiMode.KyuubiStaticValues.diveRadius:0} m.");
             AddSpanish(prefix + "KYUUBI_RASENGAN_NAME", "Rasengan");
             AddSpanish(prefix + "KYUUBI_RASENGAN_DESCRIPTION",
-                $"Un Rasengan más grande: <style=cIsDamage>{P(7f)}%</style> en {7f:0} m, o en una marca <style=cIsDamage>{P(13f)}%</style> en {8f:0} m.");
+                $"Un Rasengan más grande: <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.rasenganDamageCoefficient)}%</style> en {KyuubiMode.KyuubiStaticValues.rasenganRadius:0} m, o en una marca <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.rasenganMarkDamageCoefficient)}%</style> en {KyuubiMode.KyuubiStaticValues.rasenganMarkRadius:0} m.");
             AddSpanish(prefix + "KYUUBI_HIRAISHIN_NAME", "Hiraishin dorado");
             AddSpanish(prefix + "KYUUBI_HIRAISHIN_DESCRIPTION",
-                $"<style=cIsUtility>Apareces donde apuntes</style> (hasta {35f:0} m), en una marca o en un aliado; los aliados a {2f:0} m <style=cIsUtility>van contigo</style>. " +
-                $"Junto a un enemigo, un corte de <style=cIsDamage>{P(2.5f)}%</style>. Cada llegada estalla con <style=cIsDamage>{P(3f)}%</style> en {7f:0} m. {3} cargas.");
+                $"<style=cIsUtility>Apareces donde apuntes</style> (hasta {KyuubiMode.KyuubiStaticValues.blinkRange:0} m), en una marca o en un aliado; los aliados a {KyuubiMode.KyuubiStaticValues.carryRadius:0} m <style=cIsUtility>van contigo</style>. " +
+                $"Junto a un enemigo, un corte de <style=cIsDamage>{P(MinatoStaticValues.arrivalCutDamageCoefficient)}%</style>. Cada llegada estalla con <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.armsDamageCoefficient)}%</style> en {KyuubiMode.KyuubiStaticValues.armsRadius:0} m. {KyuubiMode.KyuubiStaticValues.kunaiCharges} cargas.");
             AddSpanish(prefix + "KYUUBI_CLONE_NAME", "Hiraishin: Rasengan del clon");
             AddSpanish(prefix + "KYUUBI_CLONE_DESCRIPTION",
-                $"Lanza un kunai de chakra: un clon cae sobre él con un <style=cIsDamage>Rasengan gigante</style>, <style=cIsDamage>{P(16f)}%</style> en {11f:0} m, <style=cIsDamage>aturde</style>.");
+                $"Lanza un kunai de chakra: un clon cae sobre él con un <style=cIsDamage>Rasengan gigante</style>, <style=cIsDamage>{P(KyuubiMode.KyuubiStaticValues.cloneDamageCoefficient)}%</style> en {KyuubiMode.KyuubiStaticValues.cloneRadius:0} m, <style=cIsDamage>aturde</style>.");
         }
 
         /// <summary>

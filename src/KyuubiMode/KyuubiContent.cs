@@ -77,9 +77,9 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             f.gaugeBuff = gaugeBuff;
             // Gauge rules: fills to 100, needs 25 to enter, drains 5 per second while transformed,
             // so a full gauge lasts 20 seconds with no further gain.
-            f.gaugeMax = 100f;
-            f.enterThreshold = 25f;
-            f.drainPerSecond = 5f;
+            f.gaugeMax = KyuubiStaticValues.gaugeMax;
+            f.enterThreshold = KyuubiStaticValues.enterThreshold;
+            f.drainPerSecond = KyuubiStaticValues.drainPerSecond;
             f.key = key;
             f.primary = blows;
             f.secondary = rasengan;
@@ -149,7 +149,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             FormGauge gauge = FormGauge.Of(body);
             if (gauge && gauge.value <= 0.01f && body.healthComponent && body.healthComponent.alive)
             {
-                body.AddTimedBuff(exhaustedBuff, 5f);
+                body.AddTimedBuff(exhaustedBuff, KyuubiStaticValues.exhaustionDuration);
             }
         }
 
@@ -160,7 +160,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
         /// </summary>
         private static void OnServerLeftover(CharacterBody body, float left)
         {
-            int count = Mathf.RoundToInt(left * 100f / 20f);
+            int count = Mathf.RoundToInt(left * 100f / KyuubiStaticValues.leftoverSealPercent);
             if (count <= 0 || !MinatoBuffs.markBuff || !body.teamComponent) { return; }
 
             TeamIndex team = body.teamComponent.teamIndex;
@@ -170,9 +170,9 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
                 if (!TeamManager.IsTeamEnemy(team, enemy.teamComponent.teamIndex)) { continue; }
                 // Reach is 25 units plus the enemy's radius, so large enemies are caught by their
                 // edge rather than their centre.
-                if (Vector3.Distance(enemy.corePosition, body.corePosition) > 25f + enemy.radius) { continue; }
+                if (Vector3.Distance(enemy.corePosition, body.corePosition) > KyuubiStaticValues.leftoverSealRadius + enemy.radius) { continue; }
                 // Each stack is added as its own timed buff, all lasting 8 seconds.
-                for (int i = 0; i < count; i++) { enemy.AddTimedBuff(MinatoBuffs.markBuff, 8f); }
+                for (int i = 0; i < count; i++) { enemy.AddTimedBuff(MinatoBuffs.markBuff, MinatoStaticValues.sealDuration); }
             }
         }
 
@@ -199,10 +199,10 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             attack.teamIndex = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.Player;
             attack.attackerFiltering = AttackerFiltering.NeverHitSelf;
             attack.position = point;
-            attack.radius = 7f;
+            attack.radius = KyuubiStaticValues.armsRadius;
             attack.falloffModel = BlastAttack.FalloffModel.None;
-            attack.baseDamage = 3f * body.damage;
-            attack.baseForce = 1600f;
+            attack.baseDamage = KyuubiStaticValues.armsDamageCoefficient * body.damage;
+            attack.baseForce = KyuubiStaticValues.armsForce;
             attack.bonusForce = Vector3.up * 400f;
             attack.crit = body.RollCrit();
             attack.damageType = DamageTypeCombo.GenericUtility;
@@ -212,7 +212,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             MinatoDamage.Arrival(attack);
             attack.Fire();
 
-            if (armsBurstEffect) { EffectManager.SpawnEffect(armsBurstEffect, new EffectData { origin = point, scale = 7f }, true); }
+            if (armsBurstEffect) { EffectManager.SpawnEffect(armsBurstEffect, new EffectData { origin = point, scale = KyuubiStaticValues.armsRadius }, true); }
             ShakeEmitter.CreateSimpleShakeEmitter(point, new Wave { amplitude = 2f, frequency = 25f, cycleOffset = 0f }, 0.25f, 21f, true);
             return true;
         }
@@ -230,14 +230,14 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             // topping up like the untransformed rates.
             if (IsTransformed(report.attackerBody))
             {
-                FormGauge.Add(report.attackerBody, 0.3f * proc);
+                FormGauge.Add(report.attackerBody, KyuubiStaticValues.gaugePerHitTransformed * proc);
                 return;
             }
             // Arrival and Senko hits give a flat amount regardless of proc coefficient, so
             // multi-target blasts scale by number of enemies hit.
-            if (MinatoDamage.IsArrival(report.damageInfo)) { FormGauge.Add(report.attackerBody, 3f); return; }
-            if (MinatoDamage.IsSenko(report.damageInfo)) { FormGauge.Add(report.attackerBody, 2f); return; }
-            FormGauge.Add(report.attackerBody, 0.5f * proc);
+            if (MinatoDamage.IsArrival(report.damageInfo)) { FormGauge.Add(report.attackerBody, KyuubiStaticValues.gaugePerArrivalHit); return; }
+            if (MinatoDamage.IsSenko(report.damageInfo)) { FormGauge.Add(report.attackerBody, KyuubiStaticValues.gaugePerSenkoHit); return; }
+            FormGauge.Add(report.attackerBody, KyuubiStaticValues.gaugePerHit * proc);
         }
 
         private static void OnCharacterDeath(DamageReport report)
@@ -246,14 +246,14 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             CharacterBody victim = report.victimBody;
             // Kill rewards: champions and bosses 25 (a full entry threshold), elites 10, others 3;
             // a null victim counts as an ordinary kill.
-            float value = victim && (victim.isChampion || victim.isBoss) ? 25f : (victim && victim.isElite) ? 10f : 3f;
+            float value = victim && (victim.isChampion || victim.isBoss) ? KyuubiStaticValues.gaugePerBossKill : (victim && victim.isElite) ? KyuubiStaticValues.gaugePerEliteKill : KyuubiStaticValues.gaugePerKill;
             FormGauge.Add(report.attackerBody, value);
         }
 
         private static void OnGetStatCoefficients(CharacterBody sender, RecalculateStatsAPI.StatHookEventArgs args)
         {
             // A 15% additive move speed bonus while the form buff is present.
-            if (IsTransformed(sender)) { args.moveSpeedMultAdd += 0.15f; }
+            if (IsTransformed(sender)) { args.moveSpeedMultAdd += KyuubiStaticValues.moveSpeedBonus; }
         }
 
         private static void CreateSkills()
@@ -276,7 +276,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
                 activationState = new SerializableEntityStateType(typeof(KcmRasenganForm)),
                 activationStateMachineName = "Body",
                 interruptPriority = InterruptPriority.Skill,
-                baseRechargeInterval = 4f,
+                baseRechargeInterval = KyuubiStaticValues.rasenganCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,
@@ -285,7 +285,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
 
             // Hiraishin holds up to 3 stocks but requires and consumes none, so casting never
             // spends a stock; the recharge only fills the counter for the cast state to read.
-            SkillDef hiraishin = Skills.CreateSkillDef(new SkillDefInfo
+            hiraishin = Skills.CreateSkillDef(new SkillDefInfo
             {
                 skillName = "MinatoKyuubiHiraishin",
                 skillNameToken = prefix + "KYUUBI_HIRAISHIN_NAME",
@@ -294,8 +294,8 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
                 activationState = new SerializableEntityStateType(typeof(KcmHiraishinCast)),
                 activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.Skill,
-                baseRechargeInterval = 2.5f,
-                baseMaxStock = 3,
+                baseRechargeInterval = KyuubiStaticValues.kunaiCooldown,
+                baseMaxStock = KyuubiStaticValues.kunaiCharges,
                 rechargeStock = 1,
                 requiredStock = 0,
                 stockToConsume = 0,
@@ -303,9 +303,8 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
                 mustKeyPress = true,
                 cancelSprintingOnActivation = false
             });
-            KyuubiContent.hiraishin = hiraishin;
 
-            KyuubiContent.clone = Skills.CreateSkillDef(new SkillDefInfo
+            clone = Skills.CreateSkillDef(new SkillDefInfo
             {
                 skillName = "MinatoKyuubiClone",
                 skillNameToken = prefix + "KYUUBI_CLONE_NAME",
@@ -314,7 +313,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
                 activationState = new SerializableEntityStateType(typeof(KcmCloneThrow)),
                 activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.Skill,
-                baseRechargeInterval = 9f,
+                baseRechargeInterval = KyuubiStaticValues.cloneCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,
