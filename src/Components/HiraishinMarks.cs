@@ -354,7 +354,7 @@ namespace MinatoMod.Survivors.Minato.Components
             toward = toward.sqrMagnitude > 0.01f
                 ? toward.normalized
                 : (self.characterDirection ? self.characterDirection.forward : self.transform.forward);
-            float reach = enemy.radius + 1.2f;
+            float reach = enemy.radius + MinatoStaticValues.jumpBehind;
             Vector3 point = core + toward * reach;
             if (Physics.Linecast(core, point, out RaycastHit wall, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
             {

@@ -21,8 +21,8 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
     public class KcmDive : KunaiDive, IFormState
     {
         protected override bool Golden { get { return true; } }
-        protected override float DamageCoefficient { get { return 5.5f; } }
-        protected override float Radius { get { return 8f; } }
+        protected override float DamageCoefficient { get { return KyuubiStaticValues.diveDamageCoefficient; } }
+        protected override float Radius { get { return KyuubiStaticValues.diveRadius; } }
     }
 
     public class KcmBlow : MultiBlow, IFormState
@@ -55,7 +55,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             Vector3 dir = characterDirection ? characterDirection.forward : transform.forward;
             dir.y = 0f;
             // The finisher pushes forward horizontally; a zero facing falls back to world forward.
-            bonusForce = finisher ? (dir.sqrMagnitude > 0.0001f ? dir.normalized : Vector3.forward) * 1200f : Vector3.zero;
+            bonusForce = finisher ? (dir.sqrMagnitude > 0.0001f ? dir.normalized : Vector3.forward) * KyuubiStaticValues.finisherForce : Vector3.zero;
             baseDuration = KyuubiStaticValues.comboDurations[step];
             earlyExitPercentTime = blow.earlyExit;
             hitStopDuration = finisher ? 0.07f : 0.05f;

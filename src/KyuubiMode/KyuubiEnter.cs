@@ -19,7 +19,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
         public override void OnEnter()
         {
             base.OnEnter();
-            PlayCrossfade("FullBody, Override", "KcmAwaken", "Roll.playbackRate", 0.84000003f, 0.05f);
+            PlayCrossfade("FullBody, Override", "KcmAwaken", "Roll.playbackRate", 0.6f * 1.4f, 0.05f);
             Util.PlaySound(KyuubiSounds.gather, gameObject);
             StormVoice.Say(gameObject, MinatoVoiceLines.Awaken, 1f, true);
 

@@ -59,7 +59,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             {
                 // No lunge after a flash step. Lunge and chain exist only on the authority, the
                 // only side that moves the body.
-                lunge = flashStepped ? Vector3.zero : AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), 10f, 25f, 2f, 5f);
+                lunge = flashStepped ? Vector3.zero : AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), MinatoStaticValues.airFollowRange, MinatoStaticValues.airFollowAngle, MinatoStaticValues.airFollowStop, MinatoStaticValues.airFollowMax);
                 chain = AirChain.Get(gameObject);
             }
         }
@@ -221,7 +221,7 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
             base.OnEnter();
             // At attack speed 1, duration is 0.3 s and the kunai leaves at 0.3 × 0.3 = 0.09 s.
             // Higher attack speed shortens both.
-            duration = releaseShare / attackSpeedStat;
+            duration = KyuubiStaticValues.cloneThrowDuration / attackSpeedStat;
             PlayCrossfade("Gesture, Override", isGrounded ? "KunaiThrow" : "AirKunaiThrow", "ThrowBomb.playbackRate", duration * 1.4f, 0.05f);
             Util.PlaySound(MinatoSounds.kunaiThrow, gameObject);
             StormVoice.Say(gameObject, MinatoVoiceLines.KcmThrow, 1f, true);
@@ -668,8 +668,8 @@ namespace MinatoMod.Survivors.Minato.KyuubiMode
                     animator.Play("RasenganDash", layer, 0f);
                 }
             }
-            ChildLocator locator2 = copy.GetComponent<ChildLocator>();
-            Transform point = locator2 ? locator2.FindChild("RasenganPoint") : null;
+            ChildLocator copyLocator = copy.GetComponent<ChildLocator>();
+            Transform point = copyLocator ? copyLocator.FindChild("RasenganPoint") : null;
             if (point && MinatoAssets.rasenganOrbPrefab)
             {
                 orb = Instantiate(MinatoAssets.rasenganOrbPrefab, point);

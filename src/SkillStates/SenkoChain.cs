@@ -12,7 +12,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 {
     public class SenkoChain : BaseSkillState
     {
-        private const int MaxChain = 7;
+        private const int MaxChain = MinatoStaticValues.senkoMaxTargets;
         private float throwDuration;
         private float releaseAt;
         private static readonly Color rim = new Color(2.6f, 2.0f, 0.5f, 1f);
@@ -33,7 +33,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             // lands at 0.28 + 0.035*i while hop i starts at 0.28 + hop*i, and hop is at least 0.1,
             // so a blink never comes before its kunai lands. At attack speed 1, releaseAt is
             // 0.129, hop 0.2, HopAt(0) 0.409 and HopAt(6) 1.609.
-            return releaseAt + 0.28f + hop * index;
+            return releaseAt + MinatoStaticValues.senkoKunaiFlight + hop * index;
         }
 
         public override void OnEnter()
@@ -52,16 +52,16 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 SkillCancel.CancelCombo(gameObject);
             }
             else targets = targetReferences.Select(reference => reference.ResolveHurtBox()).ToList();
-            throwDuration = 0.3f / attackSpeedStat;
-            releaseAt = throwDuration * 0.43f;
+            throwDuration = MinatoStaticValues.senkoThrowDuration / attackSpeedStat;
+            releaseAt = throwDuration * MinatoStaticValues.senkoThrowRelease;
             // Attack speed only speeds the chain between 1x and 2x, so one hop lasts 0.1 to 0.2 s.
-            hop = 0.2f / Mathf.Clamp(attackSpeedStat, 1f, 2f);
+            hop = MinatoStaticValues.senkoHopTime / Mathf.Clamp(attackSpeedStat, 1f, 2f);
             // endAt is a ceiling; FixedUpdate lowers it once no live target is left.
-            endAt = HopAt(targets.Count - 1) + 0.25f;
+            endAt = HopAt(targets.Count - 1) + MinatoStaticValues.senkoLinger;
             lastCore = characterBody.corePosition;
             facing = GetAimRay().direction;
-            // Facing is flattened to yaw only. Aiming straight up leaves it near zero, and line
-            // 147 then skips turning.
+            // Facing is flattened to yaw only. Aiming straight up leaves it near zero, and
+            // FixedUpdate then skips turning.
             facing.y = 0;
 
             if (NetworkServer.active)
@@ -85,7 +85,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 searchOrigin = eye,
                 searchDirection = aim.direction,
                 sortMode = BullseyeSearch.SortMode.Angle,
-                maxDistanceFilter = 45f,
+                maxDistanceFilter = MinatoStaticValues.senkoRange,
                 maxAngleFilter = 180f
             };
             search.RefreshCandidates();
@@ -107,11 +107,11 @@ namespace MinatoMod.Survivors.Minato.SkillStates
 
             // his own marks count as enemies even if the search missed a
             // marked target; at most twelve in all
-            foreach (HurtBox hurtBox in HiraishinMarks.MarkedNear(characterBody, range: 60f, count: 12))
+            foreach (HurtBox hurtBox in HiraishinMarks.MarkedNear(characterBody, range: MinatoStaticValues.senkoMarkedRange, count: MinatoStaticValues.senkoMaxHops))
             {
                 // The search gives at most seven, but marks can raise the list to twelve. Then
                 // every target is hit once and the chain is longer than MaxChain.
-                if (enemies.Count >= 12) break;
+                if (enemies.Count >= MinatoStaticValues.senkoMaxHops) break;
                 if (!enemies.Any(other => other.healthComponent == hurtBox.healthComponent))
                     enemies.Add(hurtBox);
             }
@@ -179,7 +179,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             }
             // Once all remaining targets are dead, the state ends 0.25 s after the last hop, or
             // after release if none hopped.
-            if (thrown && !AnyLeft()) endAt = Mathf.Min(endAt, Mathf.Max(lastHopAt, releaseAt) + 0.25f);
+            if (thrown && !AnyLeft()) endAt = Mathf.Min(endAt, Mathf.Max(lastHopAt, releaseAt) + MinatoStaticValues.senkoLinger);
             if (isAuthority && fixedAge >= endAt) outer.SetNextStateToMain();
         }
 
@@ -203,7 +203,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             {
                 if (!targets[i]) continue;
                 // Each later kunai flies 0.035 s longer, so they land in sequence.
-                HomingKunai.Launch(from, targets[i], flight: 0.28f + 0.035f * i, index: i);
+                HomingKunai.Launch(from, targets[i], flight: MinatoStaticValues.senkoKunaiFlight + MinatoStaticValues.senkoKunaiStagger * i, index: i);
             }
             if (MinatoAssets.flashEffect)
                 EffectManager.SpawnEffect(MinatoAssets.flashEffect, new EffectData { origin = from, scale = 0.8f }, false);
@@ -214,8 +214,7 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             HurtBox hurtBox = targets[index];
             CharacterBody enemy = hurtBox && hurtBox.healthComponent && hurtBox.healthComponent.alive ? hurtBox.healthComponent.body : null;
             if (!enemy) return;
-            // This local facing hides the field, so line 208 writes it back on purpose.
-            Vector3 spot = HiraishinMarks.PlaceBy(characterBody, enemy, lastCore, out Vector3 facing);
+            Vector3 spot = HiraishinMarks.PlaceBy(characterBody, enemy, lastCore, out Vector3 hopFacing);
             // arrive is the core height above the spot and is used only for effects and the next
             // streak start. The motor below is placed by its own transform offset so the feet land
             // on the spot.
@@ -228,14 +227,14 @@ namespace MinatoMod.Survivors.Minato.SkillStates
             }
             FlashStreak.Create(lastCore, arrive, 0.45f, 0.3f);
             lastCore = arrive;
-            this.facing = facing;
+            facing = hopFacing;
             if (isAuthority && characterMotor)
             {
                 characterMotor.Motor.SetPosition(
                     spot + (transform.position - characterBody.footPosition), true);
                 characterMotor.velocity = Vector3.zero;
             }
-            if (characterDirection) characterDirection.forward = this.facing;
+            if (characterDirection) characterDirection.forward = facing;
             PlayCrossfade("FullBody, Override", (index % 2 == 0) ? "SenkoCut" : "HiraishinStrike",
                 "Roll.playbackRate", Mathf.Max(hop * 1.6f, 0.3f), 0.02f);
             KunaiTrail.Emit(gameObject, hop);
@@ -243,13 +242,13 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                 EffectManager.SpawnEffect(MinatoAssets.senkoSlashEffect, new EffectData
                 {
                     origin = enemy.corePosition,
-                    rotation = Quaternion.LookRotation(this.facing) * Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-50f, 50f)),
+                    rotation = Quaternion.LookRotation(facing) * Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-50f, 50f)),
                     scale = Mathf.Clamp(enemy.radius, 1f, 4f)
                 }, false);
             Util.PlaySound(MinatoSounds.senkoCut, gameObject);
             // Spending marks changes state the server owns. Damage and the seal come from the
             // authority so each hop hits once.
-            if (NetworkServer.active) HiraishinMarks.Spend(characterBody, enemy, DamageSource.Special, 1);
+            if (NetworkServer.active) HiraishinMarks.Spend(characterBody, enemy, DamageSource.Special, MinatoStaticValues.senkoKunaiSeals);
             if (isAuthority)
             {
                 BlastAttack attack = new BlastAttack
@@ -259,9 +258,9 @@ namespace MinatoMod.Survivors.Minato.SkillStates
                     teamIndex = GetTeam(),
                     attackerFiltering = AttackerFiltering.NeverHitSelf,
                     position = enemy.corePosition,
-                    radius = Mathf.Max(3f, enemy.radius * 0.8f),
+                    radius = Mathf.Max(MinatoStaticValues.senkoRadius, enemy.radius * 0.8f),
                     falloffModel = BlastAttack.FalloffModel.None,
-                    baseDamage = 3.5f * damageStat,
+                    baseDamage = MinatoStaticValues.senkoDamageCoefficient * damageStat,
                     baseForce = 400f,
                     crit = RollCrit(),
                     damageType = DamageTypeCombo.GenericSpecial,
