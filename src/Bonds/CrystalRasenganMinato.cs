@@ -44,7 +44,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
                 // The form animation is timed to span the window from form to climb.
                 PlayCrossfade("FullBody, Override", "RasenganForm",
                               "Roll.playbackRate", combo["climb"] - combo["form"], 0.05f);
-                FormOrb(0.30f, underMiddle, growTime: 0.5f);
+                FormOrb(0.30f, 1.4f, growTime: 0.5f);
                 // The sphere is published under "Rasengan" only when the orb was actually made.
                 if (orb) Kizuna.Publish(gameObject, "Rasengan", orb.transform);
             }
@@ -80,11 +80,11 @@ namespace MinatoMod.Survivors.Minato.Bonds
         {
             // Taken before the teleport, so the arrival flash sits at core height over the new
             // feet and not at the feet.
-            Vector3 cageOffset = characterBody.corePosition - characterBody.footPosition;
+            Vector3 coreOffset = characterBody.corePosition - characterBody.footPosition;
             // The departure point for the flash and the streak, read before the body moves.
-            Vector3 cage = characterBody.corePosition;
+            Vector3 departure = characterBody.corePosition;
             Afterimage.Spawn(gameObject, goldRim, goldFill, 0.4f);
-            Flash(cage, 1.2f);
+            Flash(departure, 1.2f);
             if (isAuthority)
             {
                 // Only the authority moves the body, but hangAt and hanging below are set on every
@@ -102,8 +102,8 @@ namespace MinatoMod.Survivors.Minato.Bonds
             hanging = true;
             facing = Kizuna.Level(face, forward);
             Face(facing);
-            Flash(feet + cageOffset, 1.5f);
-            FlashStreak.Create(cage, feet + cageOffset, 0.4f, 0.3f);
+            Flash(feet + coreOffset, 1.5f);
+            FlashStreak.Create(departure, feet + coreOffset, 0.4f, 0.3f);
             Util.PlaySound(MinatoSounds.blinkOut, gameObject);
         }
 

@@ -107,9 +107,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
                 blast.Fire();
             }
 
-            // The flash height reuses stopCutDamage, so its value of 1.5 lifts the flash 1.5 units
-            // above the target.
-            Flash(target + Vector3.up * stopCutDamage, 4f);
+            Flash(target + Vector3.up * 1.5f, 4f);
             PlayCrossfade("FullBody, Override", "HiraishinLand", "Roll.playbackRate", 0.4f, 0.08f);
         }
     }

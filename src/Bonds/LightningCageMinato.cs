@@ -79,9 +79,9 @@ namespace MinatoMod.Survivors.Minato.Bonds
             // Each cut starts at the kunai he last reached, because at is advanced at the end.
             int to = KizunaCombos.CageCutEnd(combo, k);
             Vector3 from = Kunai(at), end = Kunai(to);
-            Vector3 out_ = Kizuna.Level(end - target, forward);
+            Vector3 outward = Kizuna.Level(end - target, forward);
             // He lands just outside the end kunai, facing along the cut.
-            FlashTo(end + out_ * 0.8f, end - from, strike: true);
+            FlashTo(end + outward * 0.8f, end - from, strike: true);
             // His slashes alternate between two animations.
             // The blend time follows the cut spacing but never drops below 0.3; for example an
             // interval of 0.25 gives 0.4.

@@ -56,8 +56,8 @@ namespace MinatoMod.Survivors.Minato.Bonds
 
                 if (MinatoAssets.flashEffect)
                 {
-                    EffectManager.SpawnEffect(MinatoAssets.flashEffect, new EffectData { origin = from, scale = sideDistance }, true);
-                    EffectManager.SpawnEffect(MinatoAssets.flashEffect, new EffectData { origin = spot + Vector3.up, scale = sideDistance }, true);
+                    EffectManager.SpawnEffect(MinatoAssets.flashEffect, new EffectData { origin = from, scale = 2.5f }, true);
+                    EffectManager.SpawnEffect(MinatoAssets.flashEffect, new EffectData { origin = spot + Vector3.up, scale = 2.5f }, true);
                 }
                 // The direction is a zero vector when the hit has no attacker.
                 Vector3 away = damageInfo.attacker ? damageInfo.attacker.transform.position - spot : Vector3.zero;
@@ -76,7 +76,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             Vector3 spot = Vector3.zero;
             // The search starts at reach squared, so only marks within 80 units count. Squared
             // distances avoid a square root.
-            float blep = kunaiReach * kunaiReach;
+            float nearestSqrDistance = kunaiReach * kunaiReach;
             bool found = false;
             foreach (HiraishinKunai kunai in HiraishinKunai.all)
             {
@@ -84,7 +84,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
                 // flight.
                 if (!kunai || kunai.Owner != minato.gameObject || !kunai.IsMark || kunai.Flying) continue;
                 float d = (kunai.transform.position - ally.corePosition).sqrMagnitude;
-                if (d < blep) { blep = d; spot = kunai.transform.position; found = true; }
+                if (d < nearestSqrDistance) { nearestSqrDistance = d; spot = kunai.transform.position; found = true; }
             }
             if (found) return Kizuna.Ground(spot, 2f, 8f);
 

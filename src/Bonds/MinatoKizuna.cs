@@ -55,7 +55,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
 
             // Reads false while the mark buff is not loaded, so partners can query this check
             // without a null buff.
-            Kizuna.RegisterCheck("Minato.Marked", body => (bool)(Object)MinatoBuffs.markBuff && body.HasBuff(MinatoBuffs.markBuff));
+            Kizuna.RegisterCheck("Minato.Marked", body => MinatoBuffs.markBuff && body.HasBuff(MinatoBuffs.markBuff));
             Kizuna.RegisterCheck("Minato.FormulaClaim", Claim);
             Kizuna.RegisterPlaces("Minato.Kunai", StuckKunai);
 
@@ -86,7 +86,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             // no entries outlive the stage.
             Stage.onServerStageBegin += stage => ownFormulas.Clear();
             // Seals are the victim's mark stacks, or 0 while the mark buff is not loaded.
-            Kizuna.RegisterCount("Minato.Seals", body => (bool)(Object)MinatoBuffs.markBuff ? body.GetBuffCount(MinatoBuffs.markBuff) : 0);
+            Kizuna.RegisterCount("Minato.Seals", body => MinatoBuffs.markBuff ? body.GetBuffCount(MinatoBuffs.markBuff) : 0);
             MinatoGift.Init();
         }
 
@@ -96,7 +96,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         public static IEnumerable<Vector3> PartnerMirrors(CharacterBody minato)
         {
-            if (!(bool)(Object)minato)
+            if (!minato)
             {
                 yield break;
             }
@@ -119,7 +119,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         private static void OnSixPathsBarrage(Kizuna.Signal signal)
         {
-            if (!(bool)(Object)signal.source)
+            if (!signal.source)
             {
                 return;
             }
@@ -131,7 +131,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
                 {
                     continue;
                 }
-                if (!(bool)(Object)minato.healthComponent)
+                if (!minato.healthComponent)
                 {
                     continue;
                 }
@@ -149,7 +149,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         public static void Arrived(CharacterBody minato, CharacterBody enemy, int seals)
         {
-            if (!NetworkServer.active || !(bool)(Object)minato || !(bool)(Object)enemy)
+            if (!NetworkServer.active || !minato || !enemy)
             {
                 return;
             }
@@ -162,7 +162,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         private static GameObject CreateChargeEffect()
         {
-            if (!(bool)(Object)MinatoAssets.hiraishinSealEffect)
+            if (!MinatoAssets.hiraishinSealEffect)
             {
                 return null;
             }
@@ -177,7 +177,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             effect.transform.localScale = Vector3.one * 1.4f;
 
             DestroyOnTimer timer = effect.GetComponent<DestroyOnTimer>();
-            if ((bool)(Object)timer)
+            if (timer)
             {
                 timer.duration = 1.2f;
             }
@@ -197,11 +197,11 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         public static void OwnMark(CharacterBody victim)
         {
-            if (!NetworkServer.active || !(bool)(Object)victim)
+            if (!NetworkServer.active || !victim)
             {
                 return;
             }
-            if (!((bool)(Object)MinatoBuffs.markBuff && victim.HasBuff(MinatoBuffs.markBuff)) || !ownFormulas.ContainsKey(victim))
+            if (!(MinatoBuffs.markBuff && victim.HasBuff(MinatoBuffs.markBuff)) || !ownFormulas.ContainsKey(victim))
             {
                 ownFormulas[victim] = false;
             }
@@ -213,11 +213,11 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         private static bool Claim(CharacterBody victim)
         {
-            if (!NetworkServer.active || !(bool)(Object)victim || !ownFormulas.TryGetValue(victim, out var owned))
+            if (!NetworkServer.active || !victim || !ownFormulas.TryGetValue(victim, out var owned))
             {
                 return false;
             }
-            if (!(bool)(Object)MinatoBuffs.markBuff || !victim.HasBuff(MinatoBuffs.markBuff))
+            if (!MinatoBuffs.markBuff || !victim.HasBuff(MinatoBuffs.markBuff))
             {
                 ownFormulas.Remove(victim);
                 return false;
@@ -237,8 +237,8 @@ namespace MinatoMod.Survivors.Minato.Bonds
         private static void LendMarks(Kizuna.Signal signal, int seals, bool thread)
         {
             CharacterBody victim = signal.other;
-            if (!(bool)(Object)signal.source || !(bool)(Object)victim || !(bool)(Object)victim.healthComponent ||
-                !victim.healthComponent.alive || !(bool)(Object)MinatoBuffs.markBuff)
+            if (!signal.source || !victim || !victim.healthComponent ||
+                !victim.healthComponent.alive || !MinatoBuffs.markBuff)
             {
                 return;
             }
@@ -264,13 +264,13 @@ namespace MinatoMod.Survivors.Minato.Bonds
         private static List<Vector3> StuckKunai(CharacterBody minato)
         {
             List<Vector3> points = new List<Vector3>();
-            if (!(bool)(Object)minato)
+            if (!minato)
             {
                 return points;
             }
             foreach (HiraishinKunai kunai in HiraishinKunai.all)
             {
-                if ((bool)(Object)kunai && (Object)kunai.Owner == (Object)minato.gameObject && kunai.IsMark && !kunai.Flying)
+                if (kunai && kunai.Owner == minato.gameObject && kunai.IsMark && !kunai.Flying)
                 {
                     points.Add(kunai.transform.position);
                 }
@@ -284,7 +284,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         public static IEnumerable<CharacterBody> PartnerClones(CharacterBody minato)
         {
-            if (!(bool)(Object)minato)
+            if (!minato)
             {
                 yield break;
             }
@@ -294,7 +294,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             }
             foreach (CharacterBody body in CharacterBody.readOnlyInstancesList)
             {
-                if (!(bool)(Object)body || !(bool)(Object)body.healthComponent || !body.healthComponent.alive)
+                if (!body || !body.healthComponent || !body.healthComponent.alive)
                 {
                     continue;
                 }
@@ -302,8 +302,8 @@ namespace MinatoMod.Survivors.Minato.Bonds
                 {
                     continue;
                 }
-                CharacterMaster owner = (bool)(Object)body.master && (bool)(Object)body.master.minionOwnership ? body.master.minionOwnership.ownerMaster : null;
-                if ((bool)(Object)owner && Kizuna.ArePartners(minato, owner.GetBody()))
+                CharacterMaster owner = body.master && body.master.minionOwnership ? body.master.minionOwnership.ownerMaster : null;
+                if (owner && Kizuna.ArePartners(minato, owner.GetBody()))
                 {
                     yield return body;
                 }
@@ -315,7 +315,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         /// </summary>
         public static void ArrivedBy(CharacterBody minato, CharacterBody body)
         {
-            if (!NetworkServer.active || !(bool)(Object)minato || !(bool)(Object)body)
+            if (!NetworkServer.active || !minato || !body)
             {
                 return;
             }

@@ -74,11 +74,11 @@ namespace MinatoMod.Survivors.Minato.Bonds
             facing = Kizuna.Level(face, forward);
             Face(facing);
 
-            Vector3 body = feetOut + footOffset;
-            Flash(body, 1.6f);
+            Vector3 core = feetOut + footOffset;
+            Flash(core, 1.6f);
             // The streak is skipped for jumps over 60 units.
-            if (ghost && (body - old).sqrMagnitude < 60f * 60f)
-                FlashStreak.Create(old, body, 0.45f, 0.3f);
+            if (ghost && (core - old).sqrMagnitude < 60f * 60f)
+                FlashStreak.Create(old, core, 0.45f, 0.3f);
             Util.PlaySound(MinatoSounds.blinkOut, gameObject);
             if (strike)
             {
@@ -127,7 +127,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         {
             // Rate is scaled so the release lands at releaseIn; 0.43 is taken as the clip's
             // release point, so 0.15 gives about 0.35.
-            PlayCrossfade("FullBody, Override", "SenkoThrow", "Roll.playbackRate", releaseIn / 0.43f, 0.05f);
+            PlayCrossfade("FullBody, Override", "SenkoThrow", "Roll.playbackRate", releaseIn / MinatoStaticValues.senkoThrowRelease, 0.05f);
             Util.PlaySound(MinatoSounds.kunaiThrow, gameObject);
         }
 
@@ -140,7 +140,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             orb.transform.localPosition = Vector3.zero;
             orb.transform.localRotation = Quaternion.identity;
             // Local scale is 1.3 times the logical size; GrowOrb divides by 1.3 to read it back.
-            orb.transform.localScale = Vector3.one * from * 1.3f;
+            orb.transform.localScale = Vector3.one * from * MinatoStaticValues.rasenganOrbScale;
             GrowOrb(to, growTime, from);
             Util.PlaySound(MinatoSounds.rasenganForm, gameObject);
         }
@@ -149,7 +149,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
         {
             // A negative from means keep growing from the orb's current size, or start at the
             // target size if there is no orb.
-            orbFrom = from >= 0f ? from : (orb ? orb.transform.localScale.x / 1.3f : to);
+            orbFrom = from >= 0f ? from : (orb ? orb.transform.localScale.x / MinatoStaticValues.rasenganOrbScale : to);
             orbTo = to;
             orbStart = age;
             // Floor of 0.01 keeps Update's division from dividing by zero.
@@ -199,7 +199,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
                 // Size eases between orbFrom and orbTo over orbGrowTime and stays at orbTo
                 // afterwards.
                 float t = Mathf.SmoothStep(0f, 1f, (age - orbStart) / orbGrowTime);
-                orb.transform.localScale = Vector3.one * 1.3f * Mathf.Lerp(orbFrom, orbTo, t);
+                orb.transform.localScale = Vector3.one * MinatoStaticValues.rasenganOrbScale * Mathf.Lerp(orbFrom, orbTo, t);
             }
         }
 

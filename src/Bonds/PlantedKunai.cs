@@ -20,7 +20,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
 
         public static GameObject Throw(Vector3 from, Vector3 to, float flight)
         {
-            if (!(bool)(Object)MinatoAssets.kunaiVisualPrefab)
+            if (!MinatoAssets.kunaiVisualPrefab)
             {
                 return null;
             }
@@ -61,7 +61,7 @@ namespace MinatoMod.Survivors.Minato.Bonds
             if (t >= 1f)
             {
                 landed = true;
-                if ((bool)(Object)MinatoAssets.kunaiHitEffect)
+                if (MinatoAssets.kunaiHitEffect)
                 {
                     EffectManager.SpawnEffect(MinatoAssets.kunaiHitEffect, new EffectData { origin = to, scale = 1f }, false);
                 }

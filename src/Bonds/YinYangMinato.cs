@@ -108,11 +108,11 @@ namespace MinatoMod.Survivors.Minato.Bonds
         void Dive()
         {
             // The divisor is floored at 0.05 so equal appear and meet times cannot divide by zero.
-            var age = Mathf.Clamp01((fixedAge - combo["appear"])
+            var progress = Mathf.Clamp01((fixedAge - combo["appear"])
                 / Mathf.Max(0.05f, combo["meet"] - combo["appear"]));
-            // Height falls as 1 - age squared, easing in: at age 0.5 the body is still at 75% of
-            // diveHeight, reaching the ground at age 1.
-            Track(land + Vector3.up * (combo["diveHeight"] * (1f - age * age)), 200f);
+            // Height falls as 1 - progress squared, easing in: at progress 0.5 the body is still at
+            // 75% of diveHeight, reaching the ground at progress 1.
+            Track(land + Vector3.up * (combo["diveHeight"] * (1f - progress * progress)), 200f);
         }
 
         void Land()
