@@ -6,10 +6,7 @@ using UnityEngine;
 
 namespace MinatoMod.Survivors.Minato
 {
-    /// <summary>
-    /// The literals here must match the constants below, because the attribute cannot see them.
-    /// </summary>
-    [RegisterAchievement("QuaneniaMinatoClearMeridianEvent", "Skins.Quanenia.Minato.FalseSon", null, 5, typeof(MinatoFalseSonServerAchievement))]
+    [RegisterAchievement(identifier, unlockableIdentifier, null, 5, typeof(MinatoFalseSonServerAchievement))]
     public class MinatoFalseSon : BaseAchievement
     {
         public const string identifier = "QuaneniaMinatoClearMeridianEvent";
@@ -41,7 +38,7 @@ namespace MinatoMod.Survivors.Minato
             // ignored.
             if (unlockable) return unlockable;
 
-            unlockable = Modules.Content.CreateAndAddUnlockbleDef(unlockableIdentifier, skinNameToken, icon);
+            unlockable = Modules.Content.CreateAndAddUnlockableDef(unlockableIdentifier, skinNameToken, icon);
 
             string token = "ACHIEVEMENT_" + identifier.ToUpperInvariant();
             Modules.Language.Add(token + "_NAME", "Minato: Suit");

@@ -25,7 +25,7 @@ namespace MinatoMod.Survivors.Minato
             // returned.
             if (unlockable) return unlockable;
 
-            unlockable = Modules.Content.CreateAndAddUnlockbleDef(unlockableIdentifier, skinNameToken, icon);
+            unlockable = Modules.Content.CreateAndAddUnlockableDef(unlockableIdentifier, skinNameToken, icon);
 
             string token = "ACHIEVEMENT_" + identifier.ToUpperInvariant();
             Modules.Language.Add(token + "_NAME", "Minato: Mastery");

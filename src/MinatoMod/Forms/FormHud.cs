@@ -39,8 +39,6 @@ namespace MinatoMod.Forms
             if (!Place()) return;
 
             int gauge = targetBody.GetBuffCount(definition.gaugeBuff);
-            // Whether this divides in floating point depends on gaugeMax's type; if both are ints
-            // the fill can only be 0 or 1.
             float fill = Mathf.Clamp01(gauge / definition.gaugeMax);
             bool active = targetBody.HasBuff(definition.formBuff);
             bool usable = !active && gauge >= definition.enterThreshold;

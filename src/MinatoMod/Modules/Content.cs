@@ -44,7 +44,7 @@ namespace MinatoMod.Modules
             return buffDef;
         }
 
-        internal static UnlockableDef CreateAndAddUnlockbleDef(string identifier, string nameToken, Sprite icon)
+        internal static UnlockableDef CreateAndAddUnlockableDef(string identifier, string nameToken, Sprite icon)
         {
             UnlockableDef unlockableDef = ScriptableObject.CreateInstance<UnlockableDef>();
             unlockableDef.cachedName = identifier;

@@ -42,18 +42,18 @@ namespace MinatoMod.Modules
         }
 
         // The "Body" machine is the one that dies.
-        internal static void AddMainEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initalStateType)
+        internal static void AddMainEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initialStateType)
         {
-            EntityStateMachine machine = AddMachine(bodyPrefab, machineName, mainStateType, initalStateType);
+            EntityStateMachine machine = AddMachine(bodyPrefab, machineName, mainStateType, initialStateType);
 
             CharacterDeathBehavior deathBehavior = bodyPrefab.GetComponent<CharacterDeathBehavior>();
             if (deathBehavior) deathBehavior.deathStateMachine = machine;
             Synchronize(bodyPrefab, machine);
         }
 
-        internal static void AddEntityStateMachine(GameObject prefab, string machineName, Type mainStateType, Type initalStateType, bool addToHandler, bool addToNetworkStateMachine)
+        internal static void AddEntityStateMachine(GameObject prefab, string machineName, Type mainStateType, Type initialStateType, bool addToHandler, bool addToNetworkStateMachine)
         {
-            EntityStateMachine machine = AddMachine(prefab, machineName, mainStateType ?? typeof(Idle), initalStateType ?? typeof(Idle));
+            EntityStateMachine machine = AddMachine(prefab, machineName, mainStateType ?? typeof(Idle), initialStateType ?? typeof(Idle));
 
             CharacterDeathBehavior deathBehavior = prefab.GetComponent<CharacterDeathBehavior>();
             if (addToHandler && deathBehavior) deathBehavior.idleStateMachine = With(deathBehavior.idleStateMachine, machine);
@@ -74,12 +74,12 @@ namespace MinatoMod.Modules
             return machines;
         }
 
-        private static EntityStateMachine AddMachine(GameObject prefab, string machineName, Type mainStateType, Type initalStateType)
+        private static EntityStateMachine AddMachine(GameObject prefab, string machineName, Type mainStateType, Type initialStateType)
         {
             EntityStateMachine machine = prefab.AddComponent<EntityStateMachine>();
             machine.customName = machineName;
             machine.mainStateType = new SerializableEntityStateType(mainStateType);
-            machine.initialStateType = new SerializableEntityStateType(initalStateType);
+            machine.initialStateType = new SerializableEntityStateType(initialStateType);
             return machine;
         }
 

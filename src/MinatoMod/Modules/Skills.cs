@@ -28,7 +28,7 @@ namespace MinatoMod.Modules
             GenericSkill skill = prefab.AddComponent<GenericSkill>();
 
             SkillFamily family = ScriptableObject.CreateInstance<SkillFamily>();
-            (family as ScriptableObject).name = prefab.name + slot + "Family";
+            family.name = prefab.name + slot + "Family";
             family.variants = new SkillFamily.Variant[0];
             skill._skillFamily = family;
             Content.AddSkillFamily(family);
@@ -50,7 +50,7 @@ namespace MinatoMod.Modules
             T skillDef = ScriptableObject.CreateInstance<T>();
 
             skillDef.skillName = info.skillName;
-            (skillDef as ScriptableObject).name = info.skillName;
+            skillDef.name = info.skillName;
             skillDef.skillNameToken = info.skillNameToken;
             skillDef.skillDescriptionToken = info.skillDescriptionToken;
             skillDef.icon = info.skillIcon;

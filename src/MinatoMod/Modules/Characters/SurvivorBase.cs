@@ -38,7 +38,7 @@ namespace MinatoMod.Modules.Characters
         {
             BodyInfo info = bodyInfo;
             SurvivorDef survivorDef = ScriptableObject.CreateInstance<SurvivorDef>();
-            (survivorDef as ScriptableObject).name = bodyName;
+            survivorDef.name = bodyName;
             survivorDef.cachedName = bodyName;
             survivorDef.bodyPrefab = bodyPrefab;
             survivorDef.displayPrefab = displayPrefab;
